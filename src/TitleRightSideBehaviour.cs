@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TitleRightSideBehaviour : MonoBehaviour 
+{
+  void OnEnable() {
+    Animator animator = GetComponent<Animator>();
+    animator.Play("idleLeft");
+  }
+}
