@@ -11,6 +11,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using logic;
 using view;
+using Text = UnityEngine.UI.Text;
 
 
 namespace dialog {

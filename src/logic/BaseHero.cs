@@ -333,20 +333,20 @@ namespace logic
 			switch (obstacleName) {
 				case "BananaPeel":
 					callIncident((int)Stage.Incident.HITBYOBSTACLE, 1);
-					_velocity.y = _initialVelForUp.y * obstacles.BananaPeel.basicBananaPeelCoef;
-					_velocity.x = Mathf.Min(_velocity.x, Common.heroRunningSpeed) * obstacles.BananaPeel.basicBananaSpeedRate;
+					_velocity.y = _initialVelForUp.y * BananaPeel.basicBananaPeelCoef;
+					_velocity.x = Mathf.Min(_velocity.x, Common.heroRunningSpeed) * BananaPeel.basicBananaSpeedRate;
 					actParam = 2;
 					break;
 				case "BananaPeelBlue":
 					callIncident((int)Stage.Incident.HITBYOBSTACLE, 1);
-					_velocity.y = _initialVelForUp.y * obstacles.BananaPeel.blueBananaPeelCoef;
-					_velocity.x = Mathf.Min(_velocity.x, Common.heroRunningSpeed) * obstacles.BananaPeel.blueBananaSpeedRate;
+					_velocity.y = _initialVelForUp.y * BananaPeel.blueBananaPeelCoef;
+					_velocity.x = Mathf.Min(_velocity.x, Common.heroRunningSpeed) * BananaPeel.blueBananaSpeedRate;
 					actParam = 2;
 					break;
 				case "BananaPeelRed":
 					callIncident((int)Stage.Incident.HITBYOBSTACLE, 1);
-					_velocity.y = _initialVelForUp.y * obstacles.BananaPeel.redBananaPeelCoef;
-					_velocity.x = Mathf.Min(_velocity.x, Common.heroRunningSpeed) * obstacles.BananaPeel.redBananaSpeedRate;
+					_velocity.y = _initialVelForUp.y * BananaPeel.redBananaPeelCoef;
+					_velocity.x = Mathf.Min(_velocity.x, Common.heroRunningSpeed) * BananaPeel.redBananaSpeedRate;
 					actParam = 2;
 					break;
 			}

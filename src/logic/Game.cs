@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Collections.Generic;
 using misc;
 using UnityEngine;
+using Math = System.Math;
 
 namespace logic
 {

@@ -56,7 +56,7 @@ public class Hero : BaseHero
 		// The distance is reported in whole units by truncating CurrentUnitPos.
 		_stage.Game.updateCurrentStageDistance((int)CurrentUnitPos);
 
-		_boostInvincibility = _stage.Game.boosts.isOn(logic.level.Boosts.Type.INVINCIBILITY);
+		_boostInvincibility = _stage.Game.boosts.isOn(logic.Boosts.Type.INVINCIBILITY);
 	}
 
 	public override int getPoints()

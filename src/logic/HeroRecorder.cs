@@ -11,7 +11,7 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using LitJson;
-using PortalToGame;
+using static logic.PortalToGame;
 using logic.level;
 
 namespace logic
@@ -260,7 +260,7 @@ public class HeroRecorder
 	}
 	
 	//メタデータを設定してください
-	public void setInitialInfo(Stage stage, int hash)
+	public void setInitialInfo(PortalToGame.Stage stage, int hash)
 	{
 		// For event chapters, the title joins the chapter id and stage id, and the signed-in user
 		// name is kept; other chapters null both fields, so toJson leaves them out.

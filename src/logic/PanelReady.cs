@@ -7,7 +7,7 @@
  * reset.
  */
 using UnityEngine;
-using PortalToGame;
+using static logic.PortalToGame;
 using logic;
 
 namespace logic

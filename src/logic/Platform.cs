@@ -1,10 +1,8 @@
-using logic.game;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using UnityEngine;
 using UnityEngine.UI;
-using phys = logic.phys;
 
 namespace logic
 {

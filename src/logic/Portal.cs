@@ -3,7 +3,6 @@
  * popup controller to run its SELECT_STAGE incident with zero and null arguments.
  */
 using UnityEngine;
-using PortalToGame;
 using logic;
 
 namespace logic

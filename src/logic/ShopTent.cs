@@ -4,7 +4,6 @@
  * other heroes' recorded play, and moves the stage to MIDSHOP.
  */
 using UnityEngine;
-using PortalToGame;
 using logic;
 
 namespace logic

@@ -3,7 +3,6 @@
  * the base update.
  */
 using UnityEngine;
-using PortalToGame;
 
 namespace logic
 {

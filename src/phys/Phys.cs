@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using misc;
+using Math = System.Math;
 
 namespace phys
 {

@@ -7,6 +7,7 @@ using logic.level;
 using logic;
 using misc;
 using Text = UnityEngine.UI.Text;
+using Math = System.Math;
 
 namespace view
 {

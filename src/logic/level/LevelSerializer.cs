@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Helper = misc.Helper;
 using G = misc.G;
-using HeroType = BaseHero.HeroType;
+using HeroType = logic.BaseHero.HeroType;
 using uint_pos = System.UInt32;
 
 namespace logic.level {

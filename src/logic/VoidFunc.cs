@@ -1,0 +1,3 @@
+namespace logic {
+	public delegate void VoidFunc();
+}

@@ -1,0 +1,9 @@
+namespace phys
+{
+    public enum GroupId : uint
+    {
+        basic,
+        entity,
+        effect,
+    }
+}

@@ -1,0 +1,158 @@
+// Stands in for Unity's Resources and asset types (TextAsset, Sprite, Texture2D, AudioClip, Material, RuntimeAnimatorController).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		readonly byte[] _bytes;
+		public TextAsset() : this("") { }
+		public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text ?? ""); }
+		internal TextAsset(byte[] bytes, string name) { _bytes = bytes; this.name = name; }
+		public string text => Encoding.UTF8.GetString(_bytes);
+		public byte[] bytes => _bytes;
+		public override string ToString() => text;
+	}
+
+	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+
+	public class Texture : Object
+	{
+		public virtual int width { get; set; }
+		public virtual int height { get; set; }
+		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+	}
+
+	public class Texture2D : Texture
+	{
+		Color32[] _pixels;
+		public Texture2D(int width, int height) { this.width = width; this.height = height; _pixels = new Color32[width * height]; }
+		public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
+		public Color32[] GetPixels32() => (Color32[])_pixels.Clone();
+		public Color[] GetPixels() => Array.ConvertAll(_pixels, c => (Color)c);
+		public Color GetPixel(int x, int y) => x >= 0 && y >= 0 && x < width && y < height ? _pixels[y * width + x] : new Color(0, 0, 0, 0);
+		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = c; }
+		public void SetPixels32(Color32[] colors) => _pixels = (Color32[])colors.Clone();
+		public void Apply() { }
+		public static Texture2D whiteTexture => new Texture2D(4, 4);
+	}
+
+	public class Sprite : Object
+	{
+		public Rect rect { get; private set; }
+		public Texture2D texture { get; private set; }
+		public float pixelsPerUnit { get; private set; } = 100f;
+		public Vector2 pivot { get; private set; }
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+			=> new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
+	}
+
+	public class AudioClip : Object
+	{
+		public float length { get; internal set; }
+		public int samples => 0;
+		public int channels => 1;
+		public int frequency => 44100;
+	}
+
+	public class Shader : Object
+	{
+		public static Shader Find(string name) => new Shader { name = name };
+	}
+
+	public class Material : Object
+	{
+		public Material(Shader shader) { this.shader = shader; }
+		public Material(Material source) { shader = source.shader; color = source.color; name = source.name; }
+		internal Material() { }
+		public Shader shader { get; set; }
+		public Color color { get; set; } = Color.white;
+		public Texture mainTexture { get; set; }
+		readonly Dictionary<string, object> _props = new Dictionary<string, object>();
+		public void SetFloat(string n, float v) => _props[n] = v;
+		public float GetFloat(string n) => _props.TryGetValue(n, out object v) && v is float f ? f : 0f;
+		public void SetColor(string n, Color v) => _props[n] = v;
+		public Color GetColor(string n) => _props.TryGetValue(n, out object v) && v is Color c ? c : Color.white;
+	}
+
+	public class RuntimeAnimatorController : Object { }
+
+	public class ResourceRequest
+	{
+		public Object asset { get; internal set; }
+		public bool isDone => true;
+	}
+
+	/// <summary>Reads the Resources folder beside the binaries: text files are TextAssets; art is a blank placeholder.</summary>
+	public static class Resources
+	{
+		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+		static readonly string[] textExts = { ".json", ".txt", ".bytes", ".xml", ".csv" };
+		public static string Folder => Path.Combine(AppContext.BaseDirectory, "Resources");
+
+		internal static void ResetCache() => cache.Clear();
+
+		public static Object Load(string path) => Load(path, typeof(Object));
+		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+		public static Object Load(string path, Type type)
+		{
+			string key = type.FullName + ":" + path;
+			if (cache.TryGetValue(key, out Object o) && o) return o;
+			o = type.IsAssignableFrom(typeof(TextAsset)) ? ReadText(path) : Placeholder(type, LastPart(path));
+			if (o != null) cache[key] = o;
+			return o;
+		}
+		public static ResourceRequest LoadAsync(string path) => new ResourceRequest { asset = Load(path) };
+
+		public static Object[] LoadAll(string path) => LoadAll<Object>(path);
+		public static T[] LoadAll<T>(string path) where T : Object
+		{
+			var list = new List<T>();
+			string dir = Path.Combine(Folder, path.Trim('/'));
+			if (Directory.Exists(dir) && typeof(T).IsAssignableFrom(typeof(TextAsset)))
+			{
+				var files = new List<string>(Directory.GetFiles(dir, "*", SearchOption.AllDirectories));
+				files.Sort(StringComparer.Ordinal);
+				foreach (string f in files)
+					if (Array.IndexOf(textExts, Path.GetExtension(f).ToLowerInvariant()) >= 0)
+						list.Add((T)(Object)new TextAsset(File.ReadAllBytes(f), Path.GetFileNameWithoutExtension(f)));
+			}
+			return list.ToArray();
+		}
+
+		public static void UnloadAsset(Object assetToUnload) { }
+		public static void UnloadUnusedAssets() { }
+
+		static string LastPart(string path) { string p = path.TrimEnd('/'); return p.Substring(p.LastIndexOf('/') + 1); }
+
+		static TextAsset ReadText(string path)
+		{
+			foreach (string ext in textExts)
+			{
+				string f = Path.Combine(Folder, path + ext);
+				if (File.Exists(f)) return new TextAsset(File.ReadAllBytes(f), LastPart(path));
+			}
+			return null;
+		}
+
+		/// <summary>A blank asset of the given kind, as missing art is (a prefab is a GameObject outside the scene).</summary>
+		public static Object Placeholder(Type type, string name)
+		{
+			Object o;
+			if (type == typeof(GameObject)) o = new GameObject(name, false);
+			else if (type == typeof(Texture2D) || type == typeof(Texture)) o = new Texture2D(0, 0);
+			else if (type == typeof(Sprite)) o = Sprite.Create(new Texture2D(0, 0), new Rect(0, 0, 0, 0), new Vector2(0.5f, 0.5f));
+			else if (type == typeof(Material)) o = new Material();
+			else if (typeof(Component).IsAssignableFrom(type)) return new GameObject(name, false).GetComponent(type);
+			else if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null) o = (Object)Activator.CreateInstance(type);
+			else return null;
+			o.name = name;
+			return o;
+		}
+	}
+}
