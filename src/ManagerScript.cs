@@ -251,6 +251,8 @@ public class ManagerScript : MonoBehaviour
     if (checkHero && (PlayerData.getHero() == 0 || Settings.changeHero)) _selectStage.PopupController.callIncidentFuncs(Platform.PopupIncident.SELECT_HERO, 0);
     else _selectStage.PopupController.callIncidentFuncs(Platform.PopupIncident.SELECT_STAGE, checkTutorial ? -1 : 0);
     coverOff();
+    if (checkTutorial) Networks.Instance().checkVersion(ver => { Version.CheckResult r = Common.version.check(ver);
+      if (r != Version.CheckResult.LATEST && _scene == Scene.SELECTSTAGE) _selectStage.PopupController.callIncidentFuncs(Platform.PopupIncident.VERSIONUP_CONFIRM, (int)r); });
   }
 
   void selectStageUpdate()
