@@ -80,6 +80,7 @@ public static class AnalyticsData {
 		if(count == 0) {
 			AnalyticsManager.newResourceEventNewUser(Common.InitialPlayHearts, Common.InitialDiamonds);
 		}
+		_sendingFocusTime = 0;
 		startFocus();
 	}
 
@@ -108,6 +109,10 @@ public static class AnalyticsData {
 	public static void sendAndResetFocus() {
 		AnalyticsManager.SendFocusData();
 		_focus = new FocusLogData();
+		// Time still on its way to the server is not sent again; what is not acknowledged stays remained.
+		if(_sendingFocusTime > 0) {
+			return;
+		}
 		_sendingFocusTime = PlayerPrefs.GetInt(KEY_REMAINED_FOCUS, 0);
 		AnalyticsManager.SendFocusDataRemained(_sendingFocusTime);
 	}

@@ -32,5 +32,5 @@ public static class Everyplay
 
 	public static void ShowSharingModal() { sharingModalShownCount++; }
 
-	public static void Show() { shownCount++; }
+	public static void Show() { shownCount++; UnityEngine.Debug.Log("Everyplay: video hub opened"); }
 }

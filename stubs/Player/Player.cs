@@ -62,8 +62,8 @@ public class Player
 		foreach (var (path, w, h) in layout) ((RectTransform)GameObject.Find(path).transform).sizeDelta = new Vector2(w, h);
 		var bgm = new GameObject("BGM");
 		bgm.AddComponent<AudioSource>();
-		AddScript(bgm, "BGMScript");
-		AddScript(Root, "ManagerScript");
+		bgm.AddComponent<BGMScript>();
+		Root.AddComponent<ManagerScript>();
 	}
 
 	// Sizes the scene gives and the code only reads: the interface canvas covers the 1280x720 screen
@@ -73,19 +73,10 @@ public class Player
 		("/Interface", 12.8f, 7.2f), ("/Interface/UpBtn", 6.4f, 7.2f), ("/Interface/DownBtn", 6.4f, 7.2f),
 	};
 
-	// Found by name, so the Player runs with the scripts that compile so far.
-	static Type GameType(string name) => typeof(PrefabsHolder).Assembly.GetType(name);
-	static void AddScript(GameObject g, string name) { if (GameType(name) is Type t) g.AddComponent(t); }
-
 	/// <summary>ManagerScript.This.CurrentScene as text ("NULL" when there is none).</summary>
 	public static string CurrentScene
 	{
-		get
-		{
-			Type t = GameType("ManagerScript");
-			object m = t?.GetField("This", BindingFlags.Public | BindingFlags.Static)?.GetValue(null);
-			return !(m is UnityEngine.Object o && o) ? "NULL" : t.GetProperty("CurrentScene").GetValue(m).ToString();
-		}
+		get { return ManagerScript.This ? ManagerScript.This.CurrentScene.ToString() : "NULL"; }
 	}
 
 	static IEnumerable<string> HolderNames()
@@ -136,6 +127,7 @@ public class Player
 				case "focus": EngineLoop.SendApplicationMessage("OnApplicationFocus", OnOff(arg)); break;
 				case "quit": EngineLoop.SendApplicationMessage("OnApplicationQuit", null); break;
 				case "print": Print(arg); break;
+				case "anim": Anim(arg); break;
 				case "scene": _out.WriteLine(CurrentScene); break;
 				case "prefs":
 					foreach (KeyValuePair<string, object> p in PlayerPrefs.All)
@@ -196,6 +188,17 @@ public class Player
 
 	static Vector2 ScreenPoint(GameObject g) => Camera.main.WorldToScreenPoint(g.transform.position);
 
+	// The Animator at PATH reaches STATE, as its (missing) controller would have taken it there.
+	void Anim(string arg)
+	{
+		int sp = arg.LastIndexOf(' ');
+		if (sp < 0) throw new FormatException();
+		GameObject g = Lookup(arg.Substring(0, sp));
+		Animator a = g == null ? null : g.GetComponents<Animator>().FirstOrNull();
+		if (a == null) { _out.WriteLine("anim: no animator at " + arg.Substring(0, sp)); return; }
+		a.Play(arg.Substring(sp + 1));
+	}
+
 	void Print(string path)
 	{
 		GameObject g = Lookup(path);
@@ -231,8 +234,12 @@ public class Player
 	{
 		for (int i = 1; i < parts.Length && t != null; i++)
 		{
+			// "name#N": the N-th child of that name (copies of one prefab share a name).
+			string name = parts[i];
+			int h = name.LastIndexOf('#'), nth = 1;
+			if (h > 0 && int.TryParse(name.Substring(h + 1), out int n)) { name = name.Substring(0, h); nth = n; }
 			Transform next = null;
-			for (int k = 0; k < t.childCount && next == null; k++) if (t.GetChild(k).name == parts[i]) next = t.GetChild(k);
+			for (int k = 0; k < t.childCount && next == null; k++) if (t.GetChild(k).name == name && --nth == 0) next = t.GetChild(k);
 			t = next;
 		}
 		return t;

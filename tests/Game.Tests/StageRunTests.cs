@@ -1,0 +1,201 @@
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Building and running a stage (jobs J21-J28), each driven from launch through the Player.
+    public class StageRunTests
+    {
+        const string Launch = "wait 5\ntap\nwait 3\nclick /Game/SelectHero/Inside/Ddotty\nclick /Game/SelectHero/Inside/Ddotty\nclick /Game/YesNo/Inside/Yes\nwait 6\n";
+        const string Ready = "/Game/ReadyHeartChecker/Inside";
+        const string Go = "click " + Ready + "/Start/Go\n";
+        const string Up = "press /Interface/UpBtn\nrelease /Interface/UpBtn\n";
+        const string Down = "press /Interface/DownBtn\nrelease /Interface/DownBtn\n";
+        // The Complete screen's Back, its animator taken to Off and, for the next stage, back to Idle.
+        const string Back = "click /Game/Complete/Back\nwait 1\nanim /Game/Complete Off\nwait 3\nanim /Game/Complete Idle\n";
+        const string Tile = "click /Game/SelectStage/Inside/Scroll/Viewport/Content/Page1/StageItem(Clone)#";
+        // A run of W1/S1 that takes the lane-2 coins (up after the first row, down before the hole).
+        const string JumpRun = Go + "wait 2\n" + Up + "wait 0.6\n" + Down + "wait 10\n";
+        const string Die = Go + "wait 0.5\n" + Down + "wait 4\n";
+        // W1/S1 plain, the notice's 500 coins, then W1/S2 up to its interstage shop.
+        const string ToShop = Go + "wait 12\n" + Back + "click /Game/SelectStage/Inside/ChapterInfo/Notice/Confirms/ConfirmCoin\nwait 1\n"
+            + Tile + "2/Back\nwait 4\n" + Go + "wait 3\nprint /Game/InterstageShop\n";
+        // W1/S1 to S3 cleared (S3 jumps over its trap), then W1/S4's Ready screen.
+        const string ToS4 = Go + "wait 12\n" + Back + Tile + "2/Back\nwait 4\n" + Go + "wait 3\nclick /Game/InterstageShop/InterstageShop/Go\nwait 14\n" + Back
+            + Tile + "3/Back\nwait 4\n" + Go + "wait 2.8\n" + Up + "wait 1.4\n" + Down + "wait 10\n" + Back + Tile + "4/Back\nwait 4\nprint " + Ready + "/StageInfo\n";
+
+        static string Prefs(Play play) => play.Run("prefs");
+
+        [Fact]
+        public void PickingAHeroBuildsTheFirstStageFromItsFiles()
+        {
+            var play = new Play();
+            string ready = play.Run(Launch + "print " + Ready);
+            Assert.Equal("GAME", play.Scene);
+            Assert.Contains("Stage: Coin Trail", ready);
+            Assert.Contains("Desc: Collect 15 coins!", ready);   // 4 snippet rows of 3 and 3 placed coins
+            Assert.Contains("HeartCountText: x 7", ready);
+        }
+
+        [Fact]
+        public void ReadyBackLeavesFreeAndGoSpendsOnePlayHeart()
+        {
+            var play = new Play();
+            string record = play.Run(Launch + "click " + Ready + "/RecordPlay/Off\nprint " + Ready + "/RecordPlay");
+            Assert.Contains("On\n  Off (inactive)", record);
+            play.Run("click " + Ready + "/BackBtn\nwait 3");
+            Assert.Equal("SELECTSTAGE", play.Scene);
+            Assert.DoesNotContain("PlayHearts", Prefs(play));
+            play.Run(Tile + "1/Back\nwait 4\n" + Go + "wait 12");
+            Assert.Contains("PlayHearts = 6", Prefs(play));
+            Assert.Contains("Result: 12/15", play.Run("print /Game/Complete/CompleteInfo"));
+        }
+
+        [Fact]
+        public void OutOfPlayHeartsGoIsRefusedUntilDiamondsOrAnAdRefill()
+        {
+            var play = new Play();
+            string die7 = string.Concat(Enumerable.Repeat(Die, 7));
+            string shown = play.Run(Launch + die7 + "print " + Ready + "\n" + Go);
+            Assert.Contains("HeartCountText: x 0", shown);
+            Assert.Contains("DisabledGo\n      Text: +5 hearts in 120 s", shown);
+            Assert.Contains("Go is not active and interactable", shown);
+            Assert.Contains("PlayHearts = 0", Prefs(play));
+
+            shown = play.Run("click " + Ready + "/Refill/Buy\nprint " + Ready + "/Start");
+            Assert.Contains("HeartCountText: x 7", shown);
+            Assert.Matches("Diamonds = 5\n(.*\n)*PlayHearts = 7\n", Prefs(play));
+
+            // 5 diamonds are short of 10: the buy is refused; the ad still refills.
+            play.Run(die7 + "click " + Ready + "/Refill/Buy");
+            Assert.Matches("Diamonds = 5\n(.*\n)*PlayHearts = 0\n", Prefs(play));
+            Assert.Contains("watched", play.Run("click " + Ready + "/Refill/FreeHeart"));
+            Assert.Contains("PlayHearts = 7", Prefs(play));
+        }
+
+        [Fact]
+        public void TwoMinutesAfterRunningOutFiveHeartsComeBack()
+        {
+            var play = new Play();
+            play.Run(Launch + string.Concat(Enumerable.Repeat(Die, 7)));
+            // The device clock moves on: the countdown started 121 s ago.
+            long start = long.Parse(PlayerPrefs.GetString("PlayHeartsRefillStartTime"));
+            PlayerPrefs.SetString("PlayHeartsRefillStartTime", (start - 121).ToString());
+            string shown = play.Run("wait 0.5\nprint " + Ready);
+            Assert.Contains("HeartCountText: x 5", shown);
+            Assert.Contains("Refill (inactive)", shown);
+            Assert.Contains("PlayHeartsRefillingNow = 0", Prefs(play));
+        }
+
+        [Fact]
+        public void GoSpendsNoStoredBoostWhenNoneIsReserved()
+        {
+            var play = new Play();
+            play.Run(Launch + Go + "wait 12");
+            string prefs = Prefs(play);
+            Assert.DoesNotContain("Boost.", prefs);   // the three stored of each stay
+            Assert.Contains("Stage.W1.S1.Dist = 10000", prefs);
+        }
+
+        [Fact]
+        public void JumpsUpAndDownTakeBothLanesCoins()
+        {
+            var play = new Play();
+            play.Run(Launch + JumpRun);
+            Assert.Contains("Result: 15/15", play.Run("print /Game/Complete/CompleteInfo"));
+            Assert.Contains("Stage.W1.S1.BestGrade = 3", Prefs(play));
+            play.Run(Back);
+            Assert.Equal("SELECTSTAGE", play.Scene);
+        }
+
+        [Fact]
+        public void HoleDropsTheHeroAndBelowLaneOneIsDeathAndRestart()
+        {
+            var play = new Play();
+            // Up early and stay: the lane-2 coins, then the hole drops the hero to lane 1's last rows.
+            play.Run(Launch + Go + "wait 1.6\n" + Up + "wait 12");
+            Assert.Contains("Result: 9/15", play.Run("print /Game/Complete/CompleteInfo"));
+
+            play = new Play();
+            string ready = play.Run(Launch + Go + "wait 1\n" + Down + "wait 4\nprint " + Ready + "/StageInfo");
+            Assert.Equal("GAME", play.Scene);
+            Assert.Matches("PrevDist: [1-9][0-9]?%", ready);
+            Assert.Matches("Stage.W1.S1.PrevDist = [1-9][0-9]+\n", Prefs(play));
+        }
+
+        [Fact]
+        public void ADoubleJumpReachesLaneThreeWhereThePetKillsTheSlime()
+        {
+            var play = new Play();
+            play.Run(Launch + Go + "wait 1.6\n" + Up + "frames 6\n" + Up + "wait 12");
+            Assert.Contains("Result: 1/15", play.Run("print /Game/Complete/CompleteInfo"));
+            Assert.Contains("CollectedMonsters.slime = 1", Prefs(play));
+        }
+
+        // Buys the named boost at W1/S2's interstage shop, jumps onto the fire's lane and runs on.
+        static Play BuyAndRunIntoFire(string boost)
+        {
+            var play = new Play();
+            string shop = play.Run(Launch + ToShop);
+            Match m = Regex.Match(shop, @"(Item\d)\n\s*Name: " + boost + "\n");
+            Assert.True(m.Success, boost + " not offered:\n" + shop);
+            play.Run("click /Game/InterstageShop/InterstageShop/" + m.Groups[1].Value + "\nclick /Game/ShopBuy/ShopBuy/Buy\nwait 0.5\n" + Up + "wait 10");
+            return play;
+        }
+
+        [Fact]
+        public void AShopHeartLetsTheBurntHeroRespawnAndFinish()
+        {
+            System.Random saved = misc.G.random;
+            try
+            {
+                misc.G.random = new System.Random(3);
+                Play play = BuyAndRunIntoFire("Heart");
+                Assert.Equal("GAME", play.Scene);
+                Assert.Contains("Stage.W1.S2.Dist = 10000", Prefs(play));
+            }
+            finally { misc.G.random = saved; }
+        }
+
+        [Fact]
+        public void TheShopStarMakesTheHeroProofAgainstFire()
+        {
+            System.Random saved = misc.G.random;
+            try
+            {
+                misc.G.random = new System.Random(3);
+                Play play = BuyAndRunIntoFire("Star");
+                Assert.Contains("Stage.W1.S2.Dist = 10000", Prefs(play));
+            }
+            finally { misc.G.random = saved; }
+        }
+
+        [Fact]
+        public void WithoutABoostTheFireKillsAndTheStageRestarts()
+        {
+            var play = new Play();
+            play.Run(Launch + ToShop + "click /Game/InterstageShop/InterstageShop/Go\nwait 0.5\n" + Up + "wait 10");
+            Assert.Matches("Stage.W1.S2.Dist = [1-9][0-9]{2,3}\n", Prefs(play));
+        }
+
+        [Fact]
+        public void ThePetKillsTheSlimesOnTheHerosLane()
+        {
+            var play = new Play();
+            play.Run(Launch + ToS4 + Go + "wait 14");
+            Assert.Contains("Result: 4 : 4", play.Run("print /Game/Complete/CompleteInfo"));
+            Assert.Contains("CollectedMonsters.slime = 4", Prefs(play));
+        }
+
+        [Fact]
+        public void TheRecordedRivalIsTheFirstListedHeroUnlikeThePlayers()
+        {
+            var play = new Play();
+            Assert.Contains("Desc: Defeat more slimes than SG!", play.Run(Launch + ToS4));
+            play = new Play();
+            string sg = play.Run(Launch.Replace("Ddotty", "SG") + ToS4);
+            Assert.Contains("Desc: Defeat more slimes than DT!", sg);
+        }
+    }
+}
