@@ -15,24 +15,15 @@ public class BananaPeel : Obstacle {
 	public static float redBananaPeelCoef	   = 0.9f;
 	public static float redBananaSpeedRate	   = 0.3f;
 
-	VoidFunc	_funcActPeel;
-
 	public BananaPeel() {
 	}
 
-	public override void reset(Platform platform, phys.BodyId id, Floor floor, string name, UnitPos pos) {
-		base.reset(platform, id, floor, name, pos);
-		_funcActPeel = null;
-	}
-
 	public void setFuncActPeel(VoidFunc func) {
-		_funcActPeel = func;
+		_funcAct = func;
 	}
 
 	protected override void touchHero(Hero hero) {
-		if(_funcActPeel != null) {
-			_funcActPeel();
-		}
+		act();
 		hero.pushedByObstacle(Name);
 	}
 }

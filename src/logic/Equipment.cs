@@ -6,18 +6,12 @@
  * own are plain equipment.
  */
 using System;
-using System.Collections.Generic;
 using UnityEngine;
-using misc;
 
 namespace logic {
-public class Equipment : Entity {
-
-	static Dictionary<Type, ObjectPool<Equipment>> _pools = new Dictionary<Type, ObjectPool<Equipment>>();
+public class Equipment : PooledEntity {
 
 	bool	_isPassed;
-	bool	_isErased;
-	bool	_isReleased;
 
 	public Equipment() {
 	}
@@ -26,14 +20,11 @@ public class Equipment : Entity {
 	// factory
 	//---------------------------------------------------------------------------------------------------
 	public static void Reserve() {
-		foreach(var type in new Type[] { typeof(Equipment), typeof(PanelReady), typeof(ShopTent), typeof(Portal), typeof(Stone), typeof(Tree) }) {
-			getPool(type).reserve(Common.reserveCountEachEquipment);
-		}
+		reserve(Common.reserveCountEachEquipment, typeof(Equipment), typeof(PanelReady), typeof(ShopTent), typeof(Portal), typeof(Stone), typeof(Tree));
 	}
 
 	public static Equipment Create(Platform platform, phys.BodyId id, Floor floor, string name, UnitPos pos, string option) {
-		Equipment equipment = getPool(classOf(name)).getObject();
-		equipment._isReleased = false;
+		Equipment equipment = take<Equipment>(classOf(name));
 		equipment.reset(platform, id, floor, name, pos, option);
 		return equipment;
 	}
@@ -56,15 +47,6 @@ public class Equipment : Entity {
 		return typeof(Equipment);
 	}
 
-	static ObjectPool<Equipment> getPool(Type type) {
-		ObjectPool<Equipment> pool;
-		if(!_pools.TryGetValue(type, out pool)) {
-			pool = new ObjectPool<Equipment>(() => (Equipment)Activator.CreateInstance(type));
-			_pools.Add(type, pool);
-		}
-		return pool;
-	}
-
 	//---------------------------------------------------------------------------------------------------
 	// public method
 	//---------------------------------------------------------------------------------------------------
@@ -77,14 +59,6 @@ public class Equipment : Entity {
 		Shadow = true;
 		_isPassed = false;
 		_isErased = false;
-	}
-
-	public override void release() {
-		if(_isReleased) {
-			return;
-		}
-		_isReleased = true;
-		getPool(GetType()).releaseObject(this);
 	}
 
 	public override void update(uint seq) {
@@ -101,15 +75,6 @@ public class Equipment : Entity {
 			_isPassed = true;
 			hero.setLastHelpSignpostPos(Transform.position.x, CurrentLane);
 		}
-	}
-
-	public bool eraseWhenOutOfCamera() {
-		if(!_isErased && !EntityManager.isBehindCamera(_platform, Transform.position.x)) {
-			return false;
-		}
-		_isErased = true;
-		_platform.eraseBody(phys.GID.entity, BodyId);
-		return true;
 	}
 }
 

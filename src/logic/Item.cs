@@ -8,10 +8,9 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using misc;
 
 namespace logic {
-public class Item : Entity {
+public class Item : PooledEntity {
 
 	public class ItemType {
 		public string	name;
@@ -22,7 +21,6 @@ public class Item : Entity {
 	const float		finishSec			   = 0.5f;
 
 	static Dictionary<string, ItemType> _types = new Dictionary<string, ItemType>();
-	static ObjectPool<Item> _pool = null;
 
 	ItemType		_type;
 	int				_sub;
@@ -32,8 +30,6 @@ public class Item : Entity {
 	uint			_eraseSeq;
 	bool			_isMagnetized;
 	bool			_isDropping;
-	bool			_isErased;
-	bool			_isReleased;
 
 	public Item() {
 	}
@@ -42,21 +38,13 @@ public class Item : Entity {
 	// factory
 	//---------------------------------------------------------------------------------------------------
 	public static void Reserve() {
-		getPool().reserve(Common.reserveCountItem);
+		reserve(Common.reserveCountItem, typeof(Item));
 	}
 
 	public static Item Create(Platform platform, phys.BodyId id, Floor floor, int sub, string name, UnitPos pos = default(UnitPos)) {
-		Item item = getPool().getObject();
-		item._isReleased = false;
+		Item item = take<Item>(typeof(Item));
 		item.reset(platform, id, floor, sub, name, pos);
 		return item;
-	}
-
-	static ObjectPool<Item> getPool() {
-		if(_pool == null) {
-			_pool = new ObjectPool<Item>(() => new Item());
-		}
-		return _pool;
 	}
 
 	static ItemType typeOf(string name) {
@@ -102,14 +90,6 @@ public class Item : Entity {
 		_isMagnetized = false;
 		_isDropping = false;
 		_isErased = false;
-	}
-
-	public override void release() {
-		if(_isReleased) {
-			return;
-		}
-		_isReleased = true;
-		getPool().releaseObject(this);
 	}
 
 	public ItemType getItemType() {
@@ -232,22 +212,6 @@ public class Item : Entity {
 		if(_funcGetItem != null) {
 			_funcGetItem(isTarget ? 1 : 0);
 		}
-	}
-
-	public bool eraseWhenOutOfCamera() {
-		if(!_isErased && !EntityManager.isBehindCamera(_platform, Transform.position.x)) {
-			return false;
-		}
-		erase();
-		return true;
-	}
-
-	void erase() {
-		if(_isErased) {
-			return;
-		}
-		_isErased = true;
-		_platform.eraseBody(phys.GID.entity, BodyId);
 	}
 }
 

@@ -8,14 +8,11 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using misc;
 
 namespace logic {
-public class Monster : Entity {
+public class Monster : PooledEntity {
 
 	const float		thrownLifeSec		   = 1.5f;
-
-	static Dictionary<Type, ObjectPool<Monster>> _pools = new Dictionary<Type, ObjectPool<Monster>>();
 
 	protected int		_hp;
 	protected bool		_canHitHero;
@@ -31,8 +28,6 @@ public class Monster : Entity {
 	Thrower				_thrower			   = new Thrower();
 	bool				_isThrown;
 	uint				_thrownOverSeq;
-	bool				_isErased;
-	bool				_isReleased;
 
 	public Monster() {
 	}
@@ -41,17 +36,14 @@ public class Monster : Entity {
 	// factory
 	//---------------------------------------------------------------------------------------------------
 	public static void Reserve() {
-		foreach(var type in new Type[] { typeof(GroundMonster), typeof(FlyingMonster), typeof(BoxMonster),
-				typeof(FourStatesMonster), typeof(ThreeStatesMonster), typeof(WaitAndGoMonster) }) {
-			getPool(type).reserve(Common.reserveCountEachMonster);
-		}
+		reserve(Common.reserveCountEachMonster, typeof(GroundMonster), typeof(FlyingMonster), typeof(BoxMonster),
+			typeof(FourStatesMonster), typeof(ThreeStatesMonster), typeof(WaitAndGoMonster));
 	}
 
 	public static Monster Create(Platform platform, phys.BodyId id, Floor floor, string name,
 		UnitPos pos = default(UnitPos), string itemsHit = "", string itemsDead = "") {
 
-		Monster monster = getPool(classOf(name)).getObject();
-		monster._isReleased = false;
+		Monster monster = take<Monster>(classOf(name));
 		monster.reset(platform, id, floor, name, pos, itemsHit, itemsDead);
 		return monster;
 	}
@@ -75,15 +67,6 @@ public class Monster : Entity {
 			return typeof(BoxMonster);
 		}
 		return typeof(GroundMonster);
-	}
-
-	static ObjectPool<Monster> getPool(Type type) {
-		ObjectPool<Monster> pool;
-		if(!_pools.TryGetValue(type, out pool)) {
-			pool = new ObjectPool<Monster>(() => (Monster)Activator.CreateInstance(type));
-			_pools.Add(type, pool);
-		}
-		return pool;
 	}
 
 	//---------------------------------------------------------------------------------------------------
@@ -111,14 +94,6 @@ public class Monster : Entity {
 		_funcHit = null;
 		setupHP(Common.basicMonsterHP);
 		resetDropItems(itemsHit, itemsDead);
-	}
-
-	public override void release() {
-		if(_isReleased) {
-			return;
-		}
-		_isReleased = true;
-		getPool(GetType()).releaseObject(this);
 	}
 
 	public bool IsDead {
@@ -260,24 +235,8 @@ public class Monster : Entity {
 	}
 
 	//---------------------------------------------------------------------------------------------------
-	// for the entity manager and the falling move
+	// for the falling move
 	//---------------------------------------------------------------------------------------------------
-	public bool eraseWhenOutOfCamera() {
-		if(!_isErased && !EntityManager.isBehindCamera(_platform, Transform.position.x)) {
-			return false;
-		}
-		erase();
-		return true;
-	}
-
-	internal void erase() {
-		if(_isErased) {
-			return;
-		}
-		_isErased = true;
-		_platform.eraseBody(phys.GID.entity, BodyId);
-	}
-
 	internal void landOn(Floor floor) {
 		moveToLane(floor);
 	}

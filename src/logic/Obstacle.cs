@@ -6,18 +6,13 @@
  * pools filled by Reserve; ObstacleView casts traps, bombs, banana peels and poop to their classes.
  */
 using System;
-using System.Collections.Generic;
 using UnityEngine;
-using misc;
 
 namespace logic {
-public class Obstacle : Entity {
+public class Obstacle : PooledEntity {
 
-	static Dictionary<Type, ObjectPool<Obstacle>> _pools = new Dictionary<Type, ObjectPool<Obstacle>>();
-
-	protected bool	_isTouched;
-	bool			_isErased;
-	bool			_isReleased;
+	protected VoidFunc	_funcAct; // the view's listener of traps, banana peels and poop
+	bool				_isTouched;
 
 	public Obstacle() {
 	}
@@ -26,14 +21,11 @@ public class Obstacle : Entity {
 	// factory
 	//---------------------------------------------------------------------------------------------------
 	public static void Reserve() {
-		foreach(var type in new Type[] { typeof(Obstacle), typeof(Trap), typeof(Bomb), typeof(BananaPeel), typeof(Poop) }) {
-			getPool(type).reserve(Common.reserveCountEachObstacle);
-		}
+		reserve(Common.reserveCountEachObstacle, typeof(Obstacle), typeof(Trap), typeof(Bomb), typeof(BananaPeel), typeof(Poop));
 	}
 
 	public static Obstacle Create(Platform platform, phys.BodyId id, Floor floor, string name, UnitPos pos = default(UnitPos)) {
-		Obstacle obstacle = getPool(classOf(name)).getObject();
-		obstacle._isReleased = false;
+		Obstacle obstacle = take<Obstacle>(classOf(name));
 		obstacle.reset(platform, id, floor, name, pos);
 		return obstacle;
 	}
@@ -58,15 +50,6 @@ public class Obstacle : Entity {
 		return typeof(Obstacle);
 	}
 
-	static ObjectPool<Obstacle> getPool(Type type) {
-		ObjectPool<Obstacle> pool;
-		if(!_pools.TryGetValue(type, out pool)) {
-			pool = new ObjectPool<Obstacle>(() => (Obstacle)Activator.CreateInstance(type));
-			_pools.Add(type, pool);
-		}
-		return pool;
-	}
-
 	//---------------------------------------------------------------------------------------------------
 	// public method
 	//---------------------------------------------------------------------------------------------------
@@ -78,15 +61,8 @@ public class Obstacle : Entity {
 		moveToLane(floor);
 		Shadow = !isTile();
 		_isTouched = false;
+		_funcAct = null;
 		_isErased = false;
-	}
-
-	public override void release() {
-		if(_isReleased) {
-			return;
-		}
-		_isReleased = true;
-		getPool(GetType()).releaseObject(this);
 	}
 
 	public override void update(uint seq) {
@@ -103,18 +79,15 @@ public class Obstacle : Entity {
 		touchHero(_platform.Hero);
 	}
 
-	public bool eraseWhenOutOfCamera() {
-		if(!_isErased && !EntityManager.isBehindCamera(_platform, Transform.position.x)) {
-			return false;
-		}
-		_isErased = true;
-		_platform.eraseBody(phys.GID.entity, BodyId);
-		return true;
-	}
-
 	//---------------------------------------------------------------------------------------------------
 	// for subclasses
 	//---------------------------------------------------------------------------------------------------
+	protected void act() {
+		if(_funcAct != null) {
+			_funcAct();
+		}
+	}
+
 	protected bool isTouchingHero() {
 		Hero hero = _platform.Hero;
 		return hero.CurrentLane == CurrentLane

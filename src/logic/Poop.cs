@@ -7,24 +7,15 @@ using UnityEngine;
 namespace logic {
 public class Poop : Obstacle {
 
-	VoidFunc	_funcSurprise;
-
 	public Poop() {
 	}
 
-	public override void reset(Platform platform, phys.BodyId id, Floor floor, string name, UnitPos pos) {
-		base.reset(platform, id, floor, name, pos);
-		_funcSurprise = null;
-	}
-
 	public void setFuncSurprise(VoidFunc func) {
-		_funcSurprise = func;
+		_funcAct = func;
 	}
 
 	protected override void touchHero(Hero hero) {
-		if(_funcSurprise != null) {
-			_funcSurprise();
-		}
+		act();
 		hero.hitByObstacle(Name);
 	}
 }

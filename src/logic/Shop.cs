@@ -71,14 +71,7 @@ namespace logic
                 return;
 
             int diamonds = ProductsList.diamonds[0].diamonds;
-            AdNetworks.Instance().showRewardedAd((bool finished) => {
-                if (_platform == null)
-                    return;
-                if (!finished)
-                {
-                    showConfirm(view.ConfirmPopup.Type.FAILTOSHOWREWARDEDAD);
-                    return;
-                }
+            showRewardedAd(() => {
                 PlayerData.setRewardedAdLastShownTime(misc.Helper.GetUtcSec());
                 _platform.addDiamonds(diamonds, Platform.AddDiamondsChannel.BYAD);
             });
@@ -96,14 +89,7 @@ namespace logic
 
         public void buyFreePlayHearts()
         {
-            AdNetworks.Instance().showRewardedAd((bool finished) => {
-                if (_platform == null)
-                    return;
-                if (!finished)
-                {
-                    showConfirm(view.ConfirmPopup.Type.FAILTOSHOWREWARDEDAD);
-                    return;
-                }
+            showRewardedAd(() => {
                 int hearts = Common.RefillPlayHeartsByAd;
                 addPlayHearts(hearts);
                 AnalyticsData.watchAd(hearts, 0);
@@ -139,6 +125,21 @@ namespace logic
             int lack = diamonds - _platform.getDiamonds();
             _platform.PopupController.callIncidentFuncs(Platform.PopupIncident.LACKOFDIAMONDS_CONFIRM, lack, null, null);
             return false;
+        }
+
+        // gain runs once the ad was watched to its end (and the shop was not released meanwhile).
+        private void showRewardedAd(Action gain)
+        {
+            AdNetworks.Instance().showRewardedAd((bool finished) => {
+                if (_platform == null)
+                    return;
+                if (!finished)
+                {
+                    showConfirm(view.ConfirmPopup.Type.FAILTOSHOWREWARDEDAD);
+                    return;
+                }
+                gain();
+            });
         }
 
         private void addPlayHearts(int hearts)

@@ -6,27 +6,32 @@ using System;
 using System.Collections.Generic;
 
 namespace logic {
-	public class StateController {
+	// Functions kept per id of one id class (typeof(X.State), typeof(X.Incident)); functions pushed for another class are not kept.
+	public class FuncLists<F> {
+		Type _type;
+		protected List<F>[] _funcs;
+
+		public void reset(Type type, int count) {
+			_type = type;
+			_funcs = new List<F>[count];
+			for (int i = 0; i < count; i++) {
+				_funcs[i] = new List<F>();
+			}
+		}
+
+		protected void push(Type type, int id, F func) {
+			if (type != _type) return;
+			_funcs[id].Add(func);
+		}
+	}
+
+	public class StateController : FuncLists<StateController.FuncTransit> {
 		public delegate void FuncTransit();
 
 		public int CurrentState;
 
-		Type _stateType;
-		List<FuncTransit>[] _funcs = new List<FuncTransit>[0];
-
-		public void reset(Type stateType, int statesCount) {
-			_stateType = stateType;
-			CurrentState = 0;
-			_funcs = new List<FuncTransit>[statesCount];
-			for (int i = 0; i < statesCount; i++) {
-				_funcs[i] = new List<FuncTransit>();
-			}
-		}
-
-		// Functions for another State class than this controller's are not kept.
 		public void pushFuncTransit(Type stateType, int state, FuncTransit func) {
-			if (stateType != _stateType) return;
-			_funcs[state].Add(func);
+			push(stateType, state, func);
 		}
 
 		public void transit(int state) {

@@ -10,7 +10,6 @@ public class Trap : Obstacle {
 
 	const float		protrudeUnitLength	   = 2f;
 
-	VoidFunc	_funcActProtrude;
 	bool		_isProtruded;
 
 	public Trap() {
@@ -18,12 +17,11 @@ public class Trap : Obstacle {
 
 	public override void reset(Platform platform, phys.BodyId id, Floor floor, string name, UnitPos pos) {
 		base.reset(platform, id, floor, name, pos);
-		_funcActProtrude = null;
 		_isProtruded = (Name == "TrapStatic");
 	}
 
 	public void setFuncActProtrude(VoidFunc func) {
-		_funcActProtrude = func;
+		_funcAct = func;
 	}
 
 	public override void update(uint seq) {
@@ -37,9 +35,7 @@ public class Trap : Obstacle {
 				return;
 			}
 			_isProtruded = true;
-			if(_funcActProtrude != null) {
-				_funcActProtrude();
-			}
+			act();
 		}
 		base.update(seq);
 	}

@@ -1,6 +1,6 @@
 /*
- * Asks a yes/no question: the text is logic.Text.yesNoPopup[arg] (or the caller's text), Yes runs
- * the caller's function, No, Close and Android back only close.
+ * Asks a yes/no question with the text logic.Text.yesNoPopup[arg]: Yes runs the caller's function,
+ * No, Close and Android back only close. VersionUpConfirmPopup is the same with an Ok button.
  */
 using logic;
 using UnityEngine;
@@ -9,18 +9,22 @@ using Text = UnityEngine.UI.Text;
 namespace view
 {
     public class YesNoPopup : PopupDialog {
-        public YesNoPopup(ViewParent viewParent, Platform platform) : base(viewParent, platform, "/Game/YesNo", Platform.PopupIncident.YESNO) {
+        private readonly string[] _buttons; // the last one runs the caller's function
+        private readonly string[] _texts;
+
+        public YesNoPopup(ViewParent viewParent, Platform platform) : this(viewParent, platform, "/Game/YesNo", Platform.PopupIncident.YESNO, new[] { "/Close", "/No", "/Yes" }, logic.Text.yesNoPopup) {
+        }
+
+        protected YesNoPopup(ViewParent viewParent, Platform platform, string objectName, int incident, string[] buttons, string[] texts) : base(viewParent, platform, objectName, incident) {
+            _buttons = buttons;
+            _texts = texts;
         }
 
         protected override bool setup(int type) {
-            misc.ViewHelper.setupButton(_inside + "/Close", closeAndResetAndroidBack);
-            misc.ViewHelper.setupButton(_inside + "/No", closeAndResetAndroidBack);
-            misc.ViewHelper.setupButton(_inside + "/Yes", closeAndResetAndroidBack);
-
-            if (type < 0 || type >= logic.Text.yesNoPopup.Length) {
-                type = 0;
+            foreach (string button in _buttons) {
+                misc.ViewHelper.setupButton(_inside + button, closeAndResetAndroidBack);
             }
-            GameObject.Find(_inside + "/Desc").GetComponent<Text>().text = logic.Text.yesNoPopup[type];
+            GameObject.Find(_inside + "/Desc").GetComponent<Text>().text = _texts[type];
 
             _platform.InputManager.pushAndroidBackFunc(closeAndResetAndroidBack);
             return true;
@@ -30,18 +34,11 @@ namespace view
             if (func == null) {
                 return true;
             }
-            misc.ViewHelper.setupButton(_inside + "/Yes", delegate() {
+            misc.ViewHelper.setupButton(_inside + _buttons[_buttons.Length - 1], delegate() {
                 closeAndResetAndroidBack();
                 func();
             });
             return true;
-        }
-
-        protected override void setText(string str) {
-            if (string.IsNullOrEmpty(str)) {
-                return;
-            }
-            GameObject.Find(_inside + "/Desc").GetComponent<Text>().text = str;
         }
 
         private void closeAndResetAndroidBack() {

@@ -1,11 +1,10 @@
-// Stands in for the GLink community-widget SDK: keeps its settings and counts the home screens opened.
+// Stands in for the GLink community-widget SDK: keeps its settings; opening the home logs a line.
 public class GLink
 {
 	static GLink _instance;
 
 	public bool useWidgetVideoRecord = true;
 	public bool showWidgetWhenUnloadSDK = true;
-	public int homeShownCount;
 
 	public static GLink sharedInstance()
 	{
@@ -19,7 +18,6 @@ public class GLink
 
 	public void executeHome()
 	{
-		homeShownCount++;
 		UnityEngine.Debug.Log("GLink: community home opened");
 	}
 }

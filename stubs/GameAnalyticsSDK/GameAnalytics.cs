@@ -3,9 +3,9 @@ using System.Collections.Generic;
 
 namespace GameAnalyticsSDK
 {
-	public enum GAResourceFlowType { Undefined, Source, Sink }
+	public enum GAResourceFlowType { Source, Sink }
 
-	public enum GAProgressionStatus { Undefined, Start, Complete, Fail }
+	public enum GAProgressionStatus { Start, Complete, Fail }
 
 	public static class GameAnalytics
 	{

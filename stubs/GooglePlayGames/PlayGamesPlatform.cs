@@ -15,7 +15,6 @@ namespace GooglePlayGames
 
 		readonly LocalPlayer _localUser = new LocalPlayer();
 		public PlayGamesClientConfiguration configuration;
-		public int achievementsUIShownCount;
 
 		public static PlayGamesPlatform Instance
 		{
@@ -72,7 +71,6 @@ namespace GooglePlayGames
 		public void ShowAchievementsUI()
 		{
 			if (!_localUser.authenticated) return;
-			achievementsUIShownCount++;
 			Debug.Log("Play Games: achievements shown");
 		}
 

@@ -35,35 +35,15 @@ namespace Server
 				error = "Cannot resolve destination host";
 				return null;
 			}
-			string key;
-			if (headers == null || !headers.TryGetValue("x-api-key", out key) || string.IsNullOrEmpty(key))
-			{
-				error = "403 Forbidden";
-				return null;
-			}
-			JsonObject req = null;
-			try
-			{
-				if (body != null) req = JsonNode.Parse(Encoding.UTF8.GetString(body)) as JsonObject;
-			}
-			catch (Exception)
-			{
-			}
+			JsonObject req = body == null ? null : JsonNode.Parse(Encoding.UTF8.GetString(body)) as JsonObject;
 			string endpoint = url.Substring(ApiRoot.Length);
-			bool isGet = endpoint == "getlatestnotice" || endpoint == "testgetlatestnotice";
-			if (isGet != (req == null))
-			{
-				error = "400 Bad Request";
-				return null;
-			}
 			JsonObject state = load();
 			string reply = "\"ok\"";
 			switch (endpoint)
 			{
 				case "login":
 				{
-					JsonObject item = req["Item"] as JsonObject;
-					if (item == null) { error = "400 Bad Request"; return null; }
+					JsonObject item = (JsonObject)req["Item"];
 					JsonObject user = userOf(state, (string)item["srid"]);
 					foreach (KeyValuePair<string, JsonNode> kv in item)
 					{

@@ -10,23 +10,10 @@ namespace UnityEngine
 	{
 		/// <summary>Where log lines go; the Player sets it (default: the console).</summary>
 		public static Action<string> Printer { get; set; } = Console.WriteLine;
-		public static bool isDebugBuild => true;
 		static void Print(string s) => Printer?.Invoke(s);
 		public static void Log(object message) => Print(message?.ToString() ?? "Null");
-		public static void Log(object message, Object context) => Log(message);
-		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-		public static void LogWarning(object message) => Print("Warning: " + (message?.ToString() ?? "Null"));
-		public static void LogWarning(object message, Object context) => LogWarning(message);
-		public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
 		public static void LogError(object message) => Print("Error: " + (message?.ToString() ?? "Null"));
-		public static void LogError(object message, Object context) => LogError(message);
-		public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
 		public static void LogException(Exception e) => Print(Describe(e));
-		public static void LogException(Exception e, Object context) => LogException(e);
-		public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-		public static void Assert(bool condition, object message) { if (!condition) LogError(message); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 
 		/// <summary>The exception's type and message, then its top three stack lines.</summary>
 		public static string Describe(Exception e)
@@ -41,26 +28,12 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum SystemLanguage { English = 10, Japanese = 22, Korean = 23, Russian = 30, Unknown = 42 }
-
 	public static class Application
 	{
 		static string _dataPath;
 		public static int targetFrameRate { get; set; } = -1;
 		public static string version { get; set; } = "1.0.0.0";
-		public static bool isPlaying => true;
-		public static bool isEditor => false;
-		public static bool isMobilePlatform => true;
-		public static bool runInBackground { get; set; }
-		public static RuntimePlatform platform => RuntimePlatform.Android;
-		public static SystemLanguage systemLanguage => SystemLanguage.English;
-		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static string dataPath => AppContext.BaseDirectory;
-		public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 		/// <summary>The last address given to OpenURL (nothing is opened).</summary>
-		public static string lastOpenedURL { get; private set; }
 		/// <summary>True once Quit was called.</summary>
 		public static bool quitRequested { get; set; }
 
@@ -76,36 +49,17 @@ namespace UnityEngine
 			}
 			set => _dataPath = value;
 		}
-		public static string temporaryCachePath => persistentDataPath;
-		public static void OpenURL(string url) => lastOpenedURL = url;
-		public static void Quit() => quitRequested = true;
 	}
 
 	public static class Screen
 	{
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
-		public static float dpi => 320f;
-		public static bool fullScreen { get; set; } = true;
-		public static int sleepTimeout { get; set; }
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
 	}
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
 	public class Camera : Behaviour
 	{
 		public float orthographicSize { get; set; } = 5f;
-		public bool orthographic { get; set; } = true;
-		public float fieldOfView { get; set; } = 60f;
-		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
-		public float depth { get; set; }
-		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-		public float aspect => (float)Screen.width / Screen.height;
-		public int pixelWidth => Screen.width;
-		public int pixelHeight => Screen.height;
 
 		/// <summary>The camera tagged MainCamera, else the one on the root object "Main Camera" (created blank when missing).</summary>
 		public static Camera main
@@ -129,9 +83,6 @@ namespace UnityEngine
 			Vector3 c = transform.position;
 			return new Vector3((p.x - c.x) / UnitsPerPixel + Screen.width / 2f, (p.y - c.y) / UnitsPerPixel + Screen.height / 2f, p.z - c.z);
 		}
-		public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
-		public Vector3 ViewportToWorldPoint(Vector3 p) => ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z));
-		public Vector3 WorldToViewportPoint(Vector3 p) => ScreenToViewportPoint(WorldToScreenPoint(p));
 	}
 
 	/// <summary>Kept in PlayerPrefs.json under Application.persistentDataPath.</summary>
@@ -167,16 +118,10 @@ namespace UnityEngine
 		static void Set(string key, object v) { Ensure(); values[key] = v; dirty = true; }
 		public static int GetInt(string key) => Get(key, 0);
 		public static int GetInt(string key, int defaultValue) => Get(key, defaultValue);
-		public static float GetFloat(string key) => Get(key, 0f);
-		public static float GetFloat(string key, float defaultValue) => Get(key, defaultValue);
 		public static string GetString(string key) => Get(key, "");
 		public static string GetString(string key, string defaultValue) => Get(key, defaultValue);
 		public static void SetInt(string key, int value) => Set(key, value);
-		public static void SetFloat(string key, float value) => Set(key, value);
 		public static void SetString(string key, string value) => Set(key, value ?? "");
-		public static bool HasKey(string key) { Ensure(); return values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Ensure(); dirty |= values.Remove(key); }
-		public static void DeleteAll() { Ensure(); values.Clear(); dirty = true; }
 
 		public static void Save()
 		{

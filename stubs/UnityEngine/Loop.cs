@@ -9,15 +9,9 @@ namespace UnityEngine
 	public static class Time
 	{
 		internal static double _time;
-		public static float timeScale { get; set; } = 1f;
 		public static float deltaTime { get; internal set; }
-		public static float unscaledDeltaTime { get; internal set; }
-		public static float smoothDeltaTime => deltaTime;
 		public static float time => (float)_time;
-		public static float unscaledTime { get; internal set; }
-		public static float timeSinceLevelLoad => (float)_time;
-		public static float realtimeSinceStartup => unscaledTime;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float realtimeSinceStartup { get; internal set; }
 		public static int frameCount { get; internal set; }
 	}
 
@@ -29,21 +23,12 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
 		public object Current => null;
 		public bool MoveNext() => keepWaiting;
 		public void Reset() { }
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> _p;
-		public WaitUntil(Func<bool> predicate) { _p = predicate; }
-		public override bool keepWaiting => !_p();
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -86,9 +71,7 @@ namespace UnityEngine
 			Time._time = 0;
 			Time.frameCount = 0;
 			Time.deltaTime = 0;
-			Time.unscaledDeltaTime = 0;
-			Time.unscaledTime = 0;
-			Time.timeScale = 1f;
+			Time.realtimeSinceStartup = 0;
 			Input.Reset();
 			Resources.ResetCache();
 			PlayerPrefs.Reload();
@@ -98,9 +81,8 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
-			Time.unscaledDeltaTime = FrameTime;
-			Time.unscaledTime += FrameTime;
-			Time.deltaTime = FrameTime * Time.timeScale;
+			Time.realtimeSinceStartup += FrameTime;
+			Time.deltaTime = FrameTime;
 			Time._time += Time.deltaTime;
 			Time.frameCount++;
 			RunStarts();
@@ -171,11 +153,6 @@ namespace UnityEngine
 				if (r is IEnumerator e) StartCoroutine(mb, e);
 			}
 			catch (Exception e) { ExceptionHandler?.Invoke(e); }
-		}
-
-		internal static void Send(GameObject g, string name, object arg)
-		{
-			foreach (Component c in g._components.ToArray()) if (c is MonoBehaviour mb && !mb._destroyed) Call(mb, name, arg);
 		}
 
 		internal static void Register(MonoBehaviour mb, bool wake)
@@ -285,12 +262,6 @@ namespace UnityEngine
 			return co;
 		}
 
-		internal static void StopCoroutine(MonoBehaviour owner, Coroutine co, IEnumerator routine)
-		{
-			foreach (Coroutine c in coroutines.ToArray())
-				if (c._owner == owner && (co == null && routine == null || c == co || routine != null && c._root == routine)) { c._done = true; coroutines.Remove(c); }
-		}
-
 		static void RunCoroutines()
 		{
 			foreach (Coroutine co in coroutines.ToArray())
@@ -335,12 +306,6 @@ namespace UnityEngine
 				if (y is WaitForSeconds ws) co._resumeAt = Time._time + ws.m_Seconds;
 				return;
 			}
-		}
-
-		internal static IEnumerator InvokeLater(MonoBehaviour mb, string name, float time)
-		{
-			yield return new WaitForSeconds(time);
-			Call(mb, name, null);
 		}
 	}
 

@@ -14,7 +14,6 @@ namespace UnityEngine
 		AssetBundle _bundle;
 
 		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
@@ -31,20 +30,12 @@ namespace UnityEngine
 		}
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url, version);
-		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) => new WWW(url, version);
-		public static string EscapeURL(string s) => Uri.EscapeDataString(s);
-		public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s);
 
 		public string url { get; }
 		public string error { get; }
 		public bool isDone => true;
-		public float progress => 1f;
-		public float uploadProgress => 1f;
 		public string text => _text ?? "";
-		public byte[] bytes => Encoding.UTF8.GetBytes(text);
-		public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
 		public AssetBundle assetBundle => _folder == null ? null : _bundle ??= new AssetBundle(_folder, Path.GetFileName(url));
-		public Texture2D texture => new Texture2D(0, 0);
 		public void Dispose() { }
 	}
 
@@ -61,9 +52,7 @@ namespace UnityEngine
 			string f = Path.Combine(_folder, path.TrimStart('/'));
 			return File.Exists(f) ? f : null;
 		}
-		public bool Contains(string name) => FileOf(name) != null;
 		public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
-		public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
 		public Object LoadAsset(string name, Type type)
 		{
 			string f = FileOf(name);
@@ -74,21 +63,11 @@ namespace UnityEngine
 			if (ext == ".png" || ext == ".jpg") return type.IsAssignableFrom(typeof(Texture2D)) ? Resources.Placeholder(typeof(Texture2D), n) : type == typeof(Sprite) ? Resources.Placeholder(type, n) : null;
 			return Resources.Placeholder(type == typeof(Object) ? typeof(GameObject) : type, n);
 		}
-		public string[] GetAllAssetNames()
-		{
-			if (_unloaded || !Directory.Exists(_folder)) return new string[0];
-			string[] files = Directory.GetFiles(_folder, "*", SearchOption.AllDirectories);
-			for (int i = 0; i < files.Length; i++) files[i] = Path.GetRelativePath(_folder, files[i]).Replace('\\', '/');
-			Array.Sort(files, StringComparer.Ordinal);
-			return files;
-		}
 		public void Unload(bool unloadAllLoadedObjects) => _unloaded = true;
 	}
 
 	public static class Caching
 	{
 		public static bool ready => true;
-		public static bool CleanCache() => true;
-		public static bool ClearCache() => true;
 	}
 }

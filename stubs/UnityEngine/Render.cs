@@ -8,14 +8,8 @@ namespace UnityEngine
 	{
 		internal int _hash;
 		internal float _time;
-		public int shortNameHash => _hash;
-		public int fullPathHash => Animator.StringToHash("Base Layer." + _name);
 		internal string _name;
-		public float normalizedTime => _time;
-		public float length => 1f;
-		public bool loop => false;
 		public bool IsName(string name) => Animator.StringToHash(name) == _hash || name == "Base Layer." + _name;
-		public bool IsTag(string tag) => false;
 	}
 
 	/// <summary>Keeps the parameters it is given; its state is the one last played, else "Idle", as if every transition had finished at once.</summary>
@@ -28,32 +22,15 @@ namespace UnityEngine
 
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public float speed { get; set; } = 1f;
-		public bool applyRootMotion { get; set; }
-		public bool isInitialized => true;
-		public bool hasBoundPlayables => runtimeAnimatorController != null;
-		public bool keepAnimatorControllerStateOnDisable { get; set; }
 
 		public void SetTrigger(string name) => _params[StringToHash(name)] = true;
-		public void SetTrigger(int id) => _params[id] = true;
 		public void ResetTrigger(string name) => _params.Remove(StringToHash(name));
-		public void ResetTrigger(int id) => _params.Remove(id);
-		/// <summary>Whether the trigger is set (not a Unity member: triggers stay set, no transition consumes them).</summary>
-		public bool IsTriggerSet(string name) => _params.TryGetValue(StringToHash(name), out object v) && v is bool b && b;
 		public void SetBool(string name, bool value) => _params[StringToHash(name)] = value;
-		public void SetBool(int id, bool value) => _params[id] = value;
 		public bool GetBool(string name) => GetBool(StringToHash(name));
 		public bool GetBool(int id) => _params.TryGetValue(id, out object v) && v is bool b && b;
 		public void SetInteger(string name, int value) => _params[StringToHash(name)] = value;
-		public void SetInteger(int id, int value) => _params[id] = value;
-		public int GetInteger(string name) => GetInteger(StringToHash(name));
-		public int GetInteger(int id) => _params.TryGetValue(id, out object v) && v is int i ? i : 0;
-		public void SetFloat(string name, float value) => _params[StringToHash(name)] = value;
-		public void SetFloat(int id, float value) => _params[id] = value;
-		public float GetFloat(string name) => GetFloat(StringToHash(name));
-		public float GetFloat(int id) => _params.TryGetValue(id, out object v) && v is float f ? f : 0f;
 
 		public void Play(string stateName) => Play(stateName, -1, 0f);
-		public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
 		public void Play(string stateName, int layer, float normalizedTime)
 		{
 			_stateName = stateName;
@@ -61,19 +38,14 @@ namespace UnityEngine
 			_playedAt = Time.time - normalizedTime;
 		}
 		public void Play(int stateNameHash) => Play(stateNameHash, -1, 0f);
-		public void Play(int stateNameHash, int layer) => Play(stateNameHash, layer, 0f);
 		public void Play(int stateNameHash, int layer, float normalizedTime)
 		{
 			_stateName = null;
 			_state = stateNameHash;
 			_playedAt = Time.time - normalizedTime;
 		}
-		public void CrossFade(string stateName, float duration) => Play(stateName);
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 			=> new AnimatorStateInfo { _hash = _state, _name = _stateName, _time = (Time.time - _playedAt) * speed };
-		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
-		public bool IsInTransition(int layerIndex) => false;
-		public void Rebind() { _params.Clear(); _state = StringToHash("Idle"); _stateName = "Idle"; }
 		public void Update(float deltaTime) { }
 
 		/// <summary>Unity's hash of a state or parameter name (CRC-32 of its UTF-8 bytes).</summary>
@@ -92,21 +64,12 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled { get; set; } = true;
-		public Material material { get; set; }
-		public Material sharedMaterial { get => material; set => material = value; }
-		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public int sortingLayerID { get; set; }
-		public bool isVisible => enabled && gameObject.activeInHierarchy;
 	}
 
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
-		public Vector2 size { get; set; }
 	}
 
 	public class ParticleSystem : Component
@@ -115,40 +78,24 @@ namespace UnityEngine
 		{
 			public float lifetime { get => remainingLifetime; set => remainingLifetime = value; }
 			public float remainingLifetime { get; set; }
-			public float startLifetime { get; set; }
-			public Vector3 position { get; set; }
-			public Vector3 velocity { get; set; }
 		}
 
 		bool _playing, _paused;
 		public bool isPlaying => _playing && !_paused;
 		public bool isPaused => _paused;
-		public bool isStopped => !_playing && !_paused;
-		public bool isEmitting => isPlaying;
 		public int particleCount => 0;
-		public float time { get; set; }
 		public void Play() => Play(true);
 		public void Play(bool withChildren) { _playing = true; _paused = false; Children(withChildren, p => p.Play(false)); }
 		public void Stop() => Stop(true);
 		public void Stop(bool withChildren) { _playing = false; _paused = false; Children(withChildren, p => p.Stop(false)); }
 		public void Pause() => Pause(true);
 		public void Pause(bool withChildren) { if (_playing) _paused = true; Children(withChildren, p => p.Pause(false)); }
-		public void Clear() { }
-		public void Clear(bool withChildren) { }
-		public void Simulate(float t) { }
-		public void Emit(int count) { }
 		public int GetParticles(Particle[] particles) => 0;
 		void Children(bool with, System.Action<ParticleSystem> f)
 		{
 			if (!with) return;
 			foreach (ParticleSystem p in gameObject.GetComponentsInChildren<ParticleSystem>(true)) if (p != this) f(p);
 		}
-	}
-
-	public class AudioListener : Behaviour
-	{
-		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 
 	public class AudioSource : Behaviour
@@ -158,7 +105,6 @@ namespace UnityEngine
 		int _startFrame;
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
 		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
@@ -166,15 +112,9 @@ namespace UnityEngine
 		public bool bypassListenerEffects { get; set; }
 		public bool bypassReverbZones { get; set; }
 		public float dopplerLevel { get; set; } = 1f;
-		public float spatialBlend { get; set; }
-		public int priority { get; set; } = 128;
-		public float time { get => _playing ? Time.time - _startedAt : 0f; set => _startedAt = Time.time - value; }
 		/// <summary>Playing from Play until Stop or Pause; a clip that does not loop ends after its length.</summary>
 		public bool isPlaying => _playing && !_paused && clip != null && (loop || Time.frameCount == _startFrame || Time.time - _startedAt < clip.length);
 		public void Play() { _playing = true; _paused = false; _startedAt = Time.time; _startFrame = Time.frameCount; }
-		public void Play(ulong delay) => Play();
-		public void PlayOneShot(AudioClip c) { }
-		public void PlayOneShot(AudioClip c, float volumeScale) { }
 		public void Stop() { _playing = false; _paused = false; }
 		public void Pause() { if (_playing) _paused = true; }
 		public void UnPause() => _paused = false;
@@ -184,19 +124,6 @@ namespace UnityEngine
 	{
 		public float alpha { get; set; } = 1f;
 		public bool interactable { get; set; } = true;
-		public bool blocksRaycasts { get; set; } = true;
 		public bool ignoreParentGroups { get; set; }
-	}
-
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
-	public class Canvas : Behaviour
-	{
-		public RenderMode renderMode { get; set; }
-		public Camera worldCamera { get; set; }
-		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public bool overrideSorting { get; set; }
-		public float scaleFactor { get; set; } = 1f;
 	}
 }

@@ -13,32 +13,20 @@ namespace UnityEngine
 		public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text ?? ""); }
 		internal TextAsset(byte[] bytes, string name) { _bytes = bytes; this.name = name; }
 		public string text => Encoding.UTF8.GetString(_bytes);
-		public byte[] bytes => _bytes;
 		public override string ToString() => text;
 	}
-
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
 	public class Texture : Object
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 	}
 
 	public class Texture2D : Texture
 	{
 		Color32[] _pixels;
 		public Texture2D(int width, int height) { this.width = width; this.height = height; _pixels = new Color32[width * height]; }
-		public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 		public Color32[] GetPixels32() => (Color32[])_pixels.Clone();
-		public Color[] GetPixels() => Array.ConvertAll(_pixels, c => (Color)c);
-		public Color GetPixel(int x, int y) => x >= 0 && y >= 0 && x < width && y < height ? _pixels[y * width + x] : new Color(0, 0, 0, 0);
-		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = c; }
-		public void SetPixels32(Color32[] colors) => _pixels = (Color32[])colors.Clone();
-		public void Apply() { }
-		public static Texture2D whiteTexture => new Texture2D(4, 4);
 	}
 
 	public class Sprite : Object
@@ -55,38 +43,14 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length { get; internal set; }
-		public int samples => 0;
-		public int channels => 1;
-		public int frequency => 44100;
-	}
-
-	public class Shader : Object
-	{
-		public static Shader Find(string name) => new Shader { name = name };
 	}
 
 	public class Material : Object
 	{
-		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { shader = source.shader; color = source.color; name = source.name; }
 		internal Material() { }
-		public Shader shader { get; set; }
-		public Color color { get; set; } = Color.white;
-		public Texture mainTexture { get; set; }
-		readonly Dictionary<string, object> _props = new Dictionary<string, object>();
-		public void SetFloat(string n, float v) => _props[n] = v;
-		public float GetFloat(string n) => _props.TryGetValue(n, out object v) && v is float f ? f : 0f;
-		public void SetColor(string n, Color v) => _props[n] = v;
-		public Color GetColor(string n) => _props.TryGetValue(n, out object v) && v is Color c ? c : Color.white;
 	}
 
 	public class RuntimeAnimatorController : Object { }
-
-	public class ResourceRequest
-	{
-		public Object asset { get; internal set; }
-		public bool isDone => true;
-	}
 
 	/// <summary>Reads the Resources folder beside the binaries: text files are TextAssets; art is a blank placeholder.</summary>
 	public static class Resources
@@ -107,7 +71,6 @@ namespace UnityEngine
 			if (o != null) cache[key] = o;
 			return o;
 		}
-		public static ResourceRequest LoadAsync(string path) => new ResourceRequest { asset = Load(path) };
 
 		public static Object[] LoadAll(string path) => LoadAll<Object>(path);
 		public static T[] LoadAll<T>(string path) where T : Object
@@ -126,7 +89,6 @@ namespace UnityEngine
 		}
 
 		public static void UnloadAsset(Object assetToUnload) { }
-		public static void UnloadUnusedAssets() { }
 
 		static string LastPart(string path) { string p = path.TrimEnd('/'); return p.Substring(p.LastIndexOf('/') + 1); }
 

@@ -18,7 +18,6 @@ namespace UnityEngine
 			get => this is Component c && c._go != null ? c._go._name : _name;
 			set { if (this is Component c && c._go != null) c._go._name = value; else _name = value ?? ""; }
 		}
-		public int GetInstanceID() => _id;
 		internal Object CloneAsset() { var o = (Object)MemberwiseClone(); o._id = ++_nextId; return o; }
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 		public override bool Equals(object o) => ReferenceEquals(this, o) || (o is Object b && IsNull(this) && IsNull(b));
@@ -30,42 +29,10 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) => !(a == b);
 
 		public static void Destroy(Object obj) { if (!IsNull(obj)) EngineLoop.DestroyLater(obj, 0); }
-		public static void Destroy(Object obj, float t) { if (!IsNull(obj)) EngineLoop.DestroyLater(obj, t); }
 		public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) EngineLoop.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => DestroyImmediate(obj);
-		public static void DontDestroyOnLoad(Object target) { }
 
 		public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, true);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false);
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, position, rotation, null);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			T o = (T)Cloner.Clone(original, parent, true);
-			Transform t = o is GameObject g ? g.transform : (o as Component)?.transform;
-			if (t != null) { t.position = position; t.rotation = rotation; }
-			return o;
-		}
-		public static Object Instantiate(Object original) => Cloner.Clone(original, null, true);
-
-		public static T FindObjectOfType<T>() where T : Object { T[] a = FindObjectsOfType<T>(); return a.Length > 0 ? a[0] : null; }
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			var list = new List<T>();
-			foreach (GameObject root in EngineLoop.roots.ToArray())
-				foreach (GameObject g in root.Subtree())
-				{
-					if (!g.activeInHierarchy) continue;
-					if (g is T tg) list.Add(tg);
-					foreach (Component c in g._components) if (c is T tc && !c._destroyed) list.Add(tc);
-				}
-			return list.ToArray();
-		}
 	}
-
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
-	public enum Space { World, Self }
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	public sealed class GameObject : Object
 	{
@@ -73,9 +40,7 @@ namespace UnityEngine
 		internal bool _activeSelf = true, _inScene;
 		internal Transform _transform;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
-		public GameObject(string name, params Type[] components) : this(name, true) { foreach (Type t in components) AddComponent(t); }
 		internal GameObject(string name, bool inScene)
 		{
 			_name = name ?? "";
@@ -85,17 +50,14 @@ namespace UnityEngine
 			if (inScene) EngineLoop.roots.Add(this);
 		}
 
-		public GameObject gameObject => this;
 		public Transform transform => _transform;
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 		public bool activeSelf => _activeSelf;
 		public bool activeInHierarchy
 		{
 			get { for (Transform t = _transform; t != null; t = t._parent) if (!t._go._activeSelf) return false; return true; }
 		}
-		public bool CompareTag(string t) => tag == t;
 
 		public void SetActive(bool value)
 		{
@@ -119,27 +81,14 @@ namespace UnityEngine
 			if (!add || type.IsInterface || type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) return null;
 			return AddComponent(type);
 		}
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in _components) if (!c._destroyed && c.GetType().Name == type) return c;
-			return null;
-		}
 		// Scene content is not written, so a missing component is added blank (DESIGN rule 3).
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T), true);
-		public bool TryGetComponent<T>(out T component) { component = (T)(object)GetComponent(typeof(T), false); return component != null; }
 		public T[] GetComponents<T>()
 		{
 			var list = new List<T>();
 			foreach (Component c in _components) if (!c._destroyed && c is T t) list.Add(t);
 			return list.ToArray();
 		}
-		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-		public T GetComponentInChildren<T>(bool includeInactive)
-		{
-			T[] a = GetComponentsInChildren<T>(includeInactive);
-			return a.Length > 0 ? a[0] : default;
-		}
-		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			var list = new List<T>();
@@ -150,12 +99,6 @@ namespace UnityEngine
 			}
 			return list.ToArray();
 		}
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = _transform; t != null; t = t._parent)
-				foreach (Component c in t._go._components) if (!c._destroyed && c is T r) return r;
-			return default;
-		}
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 		public Component AddComponent(Type type)
@@ -165,14 +108,10 @@ namespace UnityEngine
 			c._go = this;
 			_components.Add(c);
 			foreach (Attribute a in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type r in ((RequireComponent)a).Types) if (r != null && GetComponent(r, false) == null) AddComponent(r);
+				if (GetComponent(((RequireComponent)a).m_Type0, false) == null) AddComponent(((RequireComponent)a).m_Type0);
 			if (_inScene && c is MonoBehaviour mb) EngineLoop.Register(mb, true);
 			return c;
 		}
-
-		public void SendMessage(string methodName) => EngineLoop.Send(this, methodName, null);
-		public void SendMessage(string methodName, object value) => EngineLoop.Send(this, methodName, value);
-		public void SendMessage(string methodName, object value, SendMessageOptions options) => EngineLoop.Send(this, methodName, value);
 
 		// A path with a leading "/" starts at a root object; any other path may start at any object.
 		// Missing objects along the path are created, and inactive ones are found too (DESIGN rule 3).
@@ -205,7 +144,6 @@ namespace UnityEngine
 				foreach (GameObject g in r.Subtree()) if (g.tag == tag && g.activeInHierarchy) return g;
 			return null;
 		}
-		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
 	}
 
 	public class Component : Object
@@ -213,19 +151,8 @@ namespace UnityEngine
 		internal GameObject _go;
 		public GameObject gameObject => _go;
 		public Transform transform => _go?._transform;
-		public string tag { get => _go.tag; set => _go.tag = value; }
-		public bool CompareTag(string t) => _go.tag == t;
-		public Component GetComponent(Type type) => _go.GetComponent(type);
 		public T GetComponent<T>() => _go.GetComponent<T>();
-		public bool TryGetComponent<T>(out T component) => _go.TryGetComponent(out component);
 		public T[] GetComponents<T>() => _go.GetComponents<T>();
-		public T GetComponentInChildren<T>() => _go.GetComponentInChildren<T>();
-		public T GetComponentInChildren<T>(bool includeInactive) => _go.GetComponentInChildren<T>(includeInactive);
-		public T[] GetComponentsInChildren<T>() => _go.GetComponentsInChildren<T>();
-		public T[] GetComponentsInChildren<T>(bool includeInactive) => _go.GetComponentsInChildren<T>(includeInactive);
-		public T GetComponentInParent<T>() => _go.GetComponentInParent<T>();
-		public void SendMessage(string methodName) => _go.SendMessage(methodName);
-		public void SendMessage(string methodName, object value) => _go.SendMessage(methodName, value);
 	}
 
 	public class Behaviour : Component
@@ -247,21 +174,8 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool _registered, _awoken, _started;
-		public bool useGUILayout { get; set; } = true;
 
 		public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine);
-		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo m = EngineLoop.FindMethod(GetType(), methodName);
-			object r = m?.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
-			return r is IEnumerator e ? StartCoroutine(e) : null;
-		}
-		public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutine(this, routine, null);
-		public void StopCoroutine(IEnumerator routine) => EngineLoop.StopCoroutine(this, null, routine);
-		public void StopAllCoroutines() => EngineLoop.StopCoroutine(this, null, null);
-		public void Invoke(string methodName, float time) => StartCoroutine(EngineLoop.InvokeLater(this, methodName, time));
-		public static void print(object message) => Debug.Log(message);
 	}
 
 	public class Transform : Component, IEnumerable
@@ -273,42 +187,25 @@ namespace UnityEngine
 		internal Vector3 _localScale = Vector3.one;
 
 		public Transform parent { get => _parent; set => SetParent(value, true); }
-		public Transform root { get { Transform t = this; while (t._parent != null) t = t._parent; return t; } }
 		public int childCount => _children.Count;
-		public bool hasChanged { get; set; }
 
 		public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
-		public Quaternion localRotation { get => _localRotation; set => _localRotation = value; }
 		public Vector3 localScale { get => _localScale; set => _localScale = value; }
-		public Vector3 localEulerAngles { get => _localRotation.eulerAngles; set => _localRotation = Quaternion.Euler(value); }
 		public Quaternion rotation
 		{
 			get => _parent == null ? _localRotation : _parent.rotation * _localRotation;
 			set => _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
 		}
-		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 position
 		{
 			get => _parent == null ? _localPosition : _parent.TransformPoint(_localPosition);
 			set => _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value);
 		}
 		public Vector3 lossyScale => _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
-		public Vector3 right => rotation * Vector3.right;
-		public Vector3 up => rotation * Vector3.up;
-		public Vector3 forward => rotation * Vector3.forward;
 
 		public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
 		public Vector3 InverseTransformPoint(Vector3 p) => Div(Quaternion.Inverse(rotation) * (p - position), lossyScale);
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 		static Vector3 Div(Vector3 a, Vector3 s) => new Vector3(s.x != 0 ? a.x / s.x : 0, s.y != 0 ? a.y / s.y : 0, s.z != 0 ? a.z / s.z : 0);
-
-		public void Translate(Vector3 v) => Translate(v, Space.Self);
-		public void Translate(Vector3 v, Space relativeTo) => position += relativeTo == Space.Self ? TransformDirection(v) : v;
-		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-		public void Rotate(Vector3 euler) => _localRotation = _localRotation * Quaternion.Euler(euler);
-		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-		public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
 
 		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -332,7 +229,6 @@ namespace UnityEngine
 			if (inScene && !_go._inScene) EngineLoop.EnterScene(_go);
 			else if (_go._inScene && wasActive != _go.activeInHierarchy) EngineLoop.ActiveChanged(_go, !wasActive);
 		}
-		public void DetachChildren() { foreach (Transform c in _children.ToArray()) c.SetParent(null); }
 
 		// Children that the scene would hold appear blank on first use (DESIGN rule 3).
 		public Transform GetChild(int index)
@@ -346,7 +242,6 @@ namespace UnityEngine
 			string[] parts = ("x/" + n).Split('/', StringSplitOptions.RemoveEmptyEntries);
 			return parts.Length == 1 ? this : GameObject.Walk(this, parts, true);
 		}
-		public Transform FindChild(string n) => Find(n);
 		internal Transform FindChild(string n, bool create)
 		{
 			foreach (Transform c in _children) if (c._go._name == n && !c._destroyed && !c._go._destroyed) return c;
@@ -361,29 +256,16 @@ namespace UnityEngine
 			return g._transform;
 		}
 
-		public int GetSiblingIndex() => _parent == null ? EngineLoop.roots.IndexOf(_go) : _parent._children.IndexOf(this);
-		public void SetSiblingIndex(int i)
-		{
-			if (_parent == null) return;
-			_parent._children.Remove(this);
-			_parent._children.Insert(Math.Clamp(i, 0, _parent._children.Count), this);
-		}
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t._parent) if (ReferenceEquals(t, p)) return true; return false; }
 		public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
 	}
 
 	public class RectTransform : Transform
 	{
-		public enum Axis { Horizontal, Vertical }
-		public enum Edge { Left, Right, Top, Bottom }
 		internal Vector2 _anchorMin = new Vector2(0.5f, 0.5f), _anchorMax = new Vector2(0.5f, 0.5f), _pivot = new Vector2(0.5f, 0.5f), _sizeDelta;
 
 		// Unity keeps anchoredPosition when anchors or pivot change, so the object moves.
 		public Vector2 anchorMin { get => _anchorMin; set { Vector2 a = anchoredPosition; _anchorMin = value; anchoredPosition = a; } }
 		public Vector2 anchorMax { get => _anchorMax; set { Vector2 a = anchoredPosition; _anchorMax = value; anchoredPosition = a; } }
-		public Vector2 pivot { get => _pivot; set { Vector2 a = anchoredPosition; _pivot = value; anchoredPosition = a; } }
 		public Vector2 sizeDelta { get => _sizeDelta; set => _sizeDelta = value; }
 
 		Rect ParentRect => _parent is RectTransform p ? p.rect : Rect.zero;
@@ -435,21 +317,6 @@ namespace UnityEngine
 				anchoredPosition += Vector2.Scale(o, _pivot);
 			}
 		}
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			int i = (int)axis;
-			Vector2 s = _sizeDelta;
-			s[i] = size - ParentRect.size[i] * (_anchorMax[i] - _anchorMin[i]);
-			_sizeDelta = s;
-		}
-		public void GetWorldCorners(Vector3[] corners)
-		{
-			Rect r = rect;
-			corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin));
-			corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
-			corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
-			corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
-		}
 	}
 
 	public class UnityException : Exception
@@ -460,26 +327,13 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type t) { m_Type0 = t; }
-		public RequireComponent(Type t, Type t2) { m_Type0 = t; m_Type1 = t2; }
-		public RequireComponent(Type t, Type t2, Type t3) { m_Type0 = t; m_Type1 = t2; m_Type2 = t3; }
-		internal Type[] Types => new[] { m_Type0, m_Type1, m_Type2 };
 	}
 	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class DisallowMultipleComponent : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class ExecuteInEditMode : Attribute { }
+	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public class PropertyAttribute : Attribute { }
-	public sealed class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-	public sealed class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-	public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
-	public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HideInInspector : Attribute { }
+	public sealed class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
+	public sealed class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
 }

@@ -35,9 +35,7 @@ namespace UnityEngine.SocialPlatforms.Impl
 	public class Local : ISocialPlatform
 	{
 		public ILocalUser localUser { get; } = new LocalUser();
-		/// <summary>How many times the achievements screen was asked for (nothing is shown).</summary>
-		public int AchievementsUIShown { get; private set; }
-		public void ShowAchievementsUI() => AchievementsUIShown++;
+		public void ShowAchievementsUI() { }
 	}
 }
 

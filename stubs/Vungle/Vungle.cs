@@ -1,9 +1,8 @@
-// Stands in for the Vungle ads SDK: an interstitial plays at once (counted) unless the app is paused.
+// Stands in for the Vungle ads SDK: an interstitial plays at once (a log line) unless the app is paused.
 public static class Vungle
 {
 	public static string appId;
 	public static bool isPaused;
-	public static int adsPlayedCount;
 
 	public static void init(string id) { appId = id; }
 
@@ -12,7 +11,6 @@ public static class Vungle
 	public static void playAd()
 	{
 		if (!isAdvertAvailable()) return;
-		adsPlayedCount++;
 		UnityEngine.Debug.Log("Vungle: interstitial played");
 	}
 

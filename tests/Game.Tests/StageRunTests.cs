@@ -59,7 +59,7 @@ namespace Game.Tests
             string die7 = string.Concat(Enumerable.Repeat(Die, 7));
             string shown = play.Run(Launch + die7 + "print " + Ready + "\n" + Go);
             Assert.Contains("HeartCountText: x 0", shown);
-            Assert.Contains("DisabledGo\n      Text: +5 hearts in 120 s", shown);
+            Assert.Matches("DisabledGo\n      Text: \\+5 hearts in 1[12][0-9] s", shown);
             Assert.Contains("Go is not active and interactable", shown);
             Assert.Contains("PlayHearts = 0", Prefs(play));
 

@@ -1,11 +1,10 @@
 // Stands in for Unity Ads (UnityEngine.Advertisements): once initialized, an ad is ready and a shown ad
-// is watched to its end at once; shows are counted per placement.
+// is watched to its end at once.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine.Advertisements
 {
-	public enum ShowResult { Failed, Skipped, Finished }
+	public enum ShowResult { Failed, Finished }
 
 	public class ShowOptions
 	{
@@ -14,7 +13,6 @@ namespace UnityEngine.Advertisements
 
 	public static class Advertisement
 	{
-		public static readonly Dictionary<string, int> shownCounts = new Dictionary<string, int>();
 		static string _gameId;
 
 		public static bool isInitialized { get { return _gameId != null; } }
@@ -34,9 +32,6 @@ namespace UnityEngine.Advertisements
 			ShowResult result = ShowResult.Failed;
 			if (IsReady(placementId))
 			{
-				int n;
-				shownCounts.TryGetValue(placementId, out n);
-				shownCounts[placementId] = n + 1;
 				Debug.Log("Unity Ads: " + placementId + " watched");
 				result = ShowResult.Finished;
 			}

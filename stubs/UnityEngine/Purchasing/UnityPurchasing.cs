@@ -8,7 +8,8 @@ namespace UnityEngine.Purchasing
 	{
 		// Set by tests only: the store then approves payments.
 		public static bool paid = false;
-		public static int receiptCount;
+		static int _receipts;
+		internal static int Next() => ++_receipts;
 	}
 
 	public enum ProductType { Consumable }
@@ -17,7 +18,7 @@ namespace UnityEngine.Purchasing
 
 	public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
 
-	public enum PurchaseProcessingResult { Complete, Pending }
+	public enum PurchaseProcessingResult { Complete }
 
 	public interface IExtensionProvider { }
 
@@ -45,7 +46,6 @@ namespace UnityEngine.Purchasing
 	{
 		public ProductDefinition definition;
 		public string receipt;
-		public string transactionID;
 	}
 
 	public class ProductCollection
@@ -122,9 +122,7 @@ namespace UnityEngine.Purchasing
 					_listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
 					return;
 				}
-				Billing.receiptCount++;
-				product.transactionID = "T" + Billing.receiptCount;
-				product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"" + product.definition.id + "\"}";
+				product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"T" + Billing.Next() + "\",\"Payload\":\"" + product.definition.id + "\"}";
 				_listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
 			}
 		}
