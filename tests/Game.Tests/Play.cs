@@ -22,7 +22,9 @@ namespace Game.Tests
         {
             int start = _out.GetStringBuilder().Length;
             Player.Run(commands.Split('\n'));
-            return _out.ToString().Substring(start);
+            string printed = _out.ToString().Substring(start);
+            Assert.DoesNotMatch(@"\w*Exception: ", printed);
+            return printed;
         }
 
         public string Scene => global::Player.CurrentScene;
