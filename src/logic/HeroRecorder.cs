@@ -483,9 +483,9 @@ public class HeroRecorder
 				w.Write((int)it.actState);
 				w.Write(it.param);
 				// The vector is written as three separate numbers in x, y, z order.
-				w.Write(it.velocity.x);
-				w.Write(it.velocity.y);
-				w.Write(it.velocity.z);
+				w.Write((double)it.velocity.x);
+				w.Write((double)it.velocity.y);
+				w.Write((double)it.velocity.z);
 
 				w.WriteArrayEnd();
 			}
@@ -500,10 +500,10 @@ public class HeroRecorder
 				EffectItem it = item as EffectItem;
 				// Effect values are ordered name, offset x, y, z, lifetime, follow.
 				w.Write(it.name);
-				w.Write(it.diff.x);
-				w.Write(it.diff.y);
-				w.Write(it.diff.z);
-				w.Write(it.lifetime);
+				w.Write((double)it.diff.x);
+				w.Write((double)it.diff.y);
+				w.Write((double)it.diff.z);
+				w.Write((double)it.lifetime);
 				w.Write(it.follow);
 				
 				w.WriteArrayEnd();
@@ -517,7 +517,7 @@ public class HeroRecorder
 				w.WriteArrayStart();
 				
 				AccXItem it = item as AccXItem;
-				w.Write(it.addSpeedX);
+				w.Write((double)it.addSpeedX);
 
 				w.WriteArrayEnd();
 			}

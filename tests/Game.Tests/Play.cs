@@ -1,4 +1,6 @@
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -11,8 +13,25 @@ namespace Game.Tests
         readonly StringWriter _out = new StringWriter();
         public readonly Player Player;
 
+        // The game's static fields as a fresh launch has them, put back before each Play: a launch is a new process.
+        static readonly (FieldInfo, object)[] Launched = Snapshot();
+
+        static (FieldInfo, object)[] Snapshot()
+        {
+            var fields = new List<(FieldInfo, object)>();
+            foreach (System.Type t in typeof(ManagerScript).Assembly.GetTypes())
+            {
+                if (t.ContainsGenericParameters) continue;
+                RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsLiteral && !f.IsInitOnly) fields.Add((f, f.GetValue(null)));
+            }
+            return fields.ToArray();
+        }
+
         public Play()
         {
+            foreach (var (field, value) in Launched) field.SetValue(null, value);
             global::Player.DataDir = Directory.CreateTempSubdirectory("game-test-").FullName;
             Player = new Player(_out);
         }

@@ -57,12 +57,12 @@ namespace Game.Tests
         [Fact]
         public void TheEventReadyScreenRefusesGoOnceTheLimitIsReachedOrTheEndHasPassed()
         {
-            SettingsForNetwork.isTestNotice = true;
             try
             {
                 foreach (bool full in new[] { true, false })
                 {
                     var play = Saved();
+                    SettingsForNetwork.isTestNotice = true;
                     string others = string.Join(",", Enumerable.Range(0, 99).Select(i => "\"p" + i + "\""));
                     File.WriteAllText(Path.Combine(global::Player.DataDir, "server-state.json"),
                         "{\"users\":{},\"confirms\":{\"1796860800000\":[" + others + "]},\"purchases\":[]}");
@@ -97,10 +97,10 @@ namespace Game.Tests
         [Fact]
         public void UnlockAllOpensEveryChapterWithoutRewardOrOpeningNotice()
         {
-            Settings.unlockAll = true;
             try
             {
                 var play = Saved();
+                Settings.unlockAll = true;
                 string shown = play.Run(Title + "print /Game/Confirm/Inside/Desc\nclick " + In + "BackBtn\nclick " + In
                     + "SelectChapter/Back/Scroll/Viewport/Content/Page1/ChapterItem(Clone)#2\nprint " + In + "ChapterInfo/ChapterDesc\nprint "
                     + In + "Scroll/Viewport/Content/Page1\nprefs");

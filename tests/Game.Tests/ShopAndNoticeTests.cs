@@ -178,10 +178,10 @@ namespace Game.Tests
         [Fact]
         public void AnEventStageNoticeRunsItsStageAndPaysAThreeStarClear()
         {
-            SettingsForNetwork.isTestNotice = true;
             try
             {
                 var play = Saved(1);
+                SettingsForNetwork.isTestNotice = true;
                 string shown = play.Run(Title + "print " + In + "ChapterInfo/Notice/Info\n" + PlayEvent + "print /Game/ReadyHeartChecker/Inside/StageTitle\n"
                     + EventBack + "print " + In + "ChapterInfo\nprefs");
                 Assert.Contains("Limit\n      Text: 0 / 100", shown);
@@ -202,10 +202,10 @@ namespace Game.Tests
         [Fact]
         public void AnEventStageMissedOrAtItsLimitPaysNothing()
         {
-            SettingsForNetwork.isTestNotice = true;
             try
             {
                 var play = Saved(1);
+                SettingsForNetwork.isTestNotice = true;
                 string missed = play.Run(Title + PlayEvent + "wait 0.5\npress /Interface/UpBtn\nwait 0.2\nrelease /Interface/UpBtn\n" + EventBack + "prefs");
                 Assert.Equal("GAME", play.Scene);
                 Assert.Contains("TotalPlayCount = 2", missed);
@@ -213,6 +213,7 @@ namespace Game.Tests
                 Assert.Contains("VillageCoins = 0", missed);
 
                 play = Saved(1);
+                SettingsForNetwork.isTestNotice = true;
                 string others = string.Join(",", Enumerable.Range(0, 100).Select(i => "\"p" + i + "\""));
                 File.WriteAllText(Path.Combine(global::Player.DataDir, "server-state.json"),
                     "{\"users\":{},\"confirms\":{\"1796860800000\":[" + others + "]},\"purchases\":[]}");
@@ -232,8 +233,6 @@ namespace Game.Tests
         public void GooglePlayGamesSignsInShowsAchievementsAndSignsOut()
         {
             var play = Saved(1);
-            // The title's first tap activates Play Games once per process (a static); a fresh Player has dropped it.
-            GooglePlayGames.PlayGamesPlatform.Activate();
             string shown = play.Run(Title + "click " + In + "Bottom/GPGLoginBtn\nwait 1\nprint " + In + "Bottom\nclick " + In + "Bottom/AchievementBtn\n"
                 + "click " + In + "ChapterInfo/OptionBtn\nwait 1\nclick /Game/Option/Inside/Google/On\nwait 1\nprint /Game/Option/Inside/Google\nprefs");
             string name = System.Environment.UserName;

@@ -132,23 +132,18 @@ namespace Game.Tests
         [Fact]
         public void ShopRefusesAFullHeartThenGoRunsOn()
         {
-            System.Random random = misc.G.random;
-            try
-            {
-                misc.G.random = new System.Random(SeedWithHeart);
-                var play = Saved(1, 1000);
-                PlayerData.setHearts(2);
-                string shop = play.Run(Title + Stage(2) + Go + "wait 6\nprint /Game/InterstageShop");
-                int heart = Item(shop, "Heart");
-                Assert.NotEqual(0, heart);
-                string shown = play.Run("click " + Shop + "Item" + heart + "\nclick " + ShopBuy + "Buy\nprint /Game/Confirm/Inside/Desc\nprefs");
-                Assert.Contains("Desc: Your hearts are full.", shown);
-                Assert.Contains("VillageCoins = 1000", shown);
-                shown = play.Run("click /Game/Confirm/Inside/Ok\nclick " + ShopBuy + "Cancel\nclick " + Shop + "Go\nwait 40\nprint /Game/Complete/CompleteInfo/Result\nprefs");
-                Assert.Matches(@"Result: \d+:\d+", shown);
-                Assert.Contains("Stage.W1.S2.Dist = 10000", shown);
-            }
-            finally { misc.G.random = random; }
+            var play = Saved(1, 1000);
+            misc.G.random = new System.Random(SeedWithHeart);
+            PlayerData.setHearts(2);
+            string shop = play.Run(Title + Stage(2) + Go + "wait 6\nprint /Game/InterstageShop");
+            int heart = Item(shop, "Heart");
+            Assert.NotEqual(0, heart);
+            string shown = play.Run("click " + Shop + "Item" + heart + "\nclick " + ShopBuy + "Buy\nprint /Game/Confirm/Inside/Desc\nprefs");
+            Assert.Contains("Desc: Your hearts are full.", shown);
+            Assert.Contains("VillageCoins = 1000", shown);
+            shown = play.Run("click /Game/Confirm/Inside/Ok\nclick " + ShopBuy + "Cancel\nclick " + Shop + "Go\nwait 40\nprint /Game/Complete/CompleteInfo/Result\nprefs");
+            Assert.Matches(@"Result: \d+:\d+", shown);
+            Assert.Contains("Stage.W1.S2.Dist = 10000", shown);
         }
 
         const int SeedWithHeart = 1;

@@ -137,6 +137,7 @@ namespace Game.Tests
         static Play BuyAndRunIntoFire(string boost)
         {
             var play = new Play();
+            misc.G.random = new System.Random(3);
             string shop = play.Run(Launch + ToShop);
             Match m = Regex.Match(shop, @"(Item\d)\n\s*Name: " + boost + "\n");
             Assert.True(m.Success, boost + " not offered:\n" + shop);
@@ -147,28 +148,16 @@ namespace Game.Tests
         [Fact]
         public void AShopHeartLetsTheBurntHeroRespawnAndFinish()
         {
-            System.Random saved = misc.G.random;
-            try
-            {
-                misc.G.random = new System.Random(3);
-                Play play = BuyAndRunIntoFire("Heart");
-                Assert.Equal("GAME", play.Scene);
-                Assert.Contains("Stage.W1.S2.Dist = 10000", Prefs(play));
-            }
-            finally { misc.G.random = saved; }
+            Play play = BuyAndRunIntoFire("Heart");
+            Assert.Equal("GAME", play.Scene);
+            Assert.Contains("Stage.W1.S2.Dist = 10000", Prefs(play));
         }
 
         [Fact]
         public void TheShopStarMakesTheHeroProofAgainstFire()
         {
-            System.Random saved = misc.G.random;
-            try
-            {
-                misc.G.random = new System.Random(3);
-                Play play = BuyAndRunIntoFire("Star");
-                Assert.Contains("Stage.W1.S2.Dist = 10000", Prefs(play));
-            }
-            finally { misc.G.random = saved; }
+            Play play = BuyAndRunIntoFire("Star");
+            Assert.Contains("Stage.W1.S2.Dist = 10000", Prefs(play));
         }
 
         [Fact]
