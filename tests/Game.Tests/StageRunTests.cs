@@ -125,7 +125,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ADoubleJumpReachesLaneThreeWhereThePetKillsTheSlime()
+        public void AnUpPressedInTheAirActsOnLandingToReachLaneThreeWhereThePetKillsTheSlime()
         {
             var play = new Play();
             play.Run(Launch + Go + "wait 1.6\n" + Up + "frames 6\n" + Up + "wait 12");
