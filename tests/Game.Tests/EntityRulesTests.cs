@@ -2,14 +2,13 @@ using System.Linq;
 using System.Reflection;
 using logic;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
     // The rules the entity jobs rest on: hits and drops, pickups under boosts, the goal's counts, the rival's replay.
     public class EntityRulesTests
     {
-        const string Launch = "wait 5\ntap\nwait 3\nclick /Game/SelectHero/Inside/Ddotty\nclick /Game/SelectHero/Inside/Ddotty\nclick /Game/YesNo/Inside/Yes\nwait 6\n";
-        const string Go = "click /Game/ReadyHeartChecker/Inside/Start/Go\n";
 
         // The stage being run (ManagerScript keeps it to itself).
         static Stage Live => (Stage)typeof(ManagerScript).GetField("_stage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ManagerScript.This);

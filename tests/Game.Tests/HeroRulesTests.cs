@@ -3,6 +3,7 @@ using logic;
 using Hole = logic.level.Hole;
 using LanePosType = logic.level.ModuleConfig.LanePosType;
 using Xunit;
+using static Game.Tests.Play;
 using Act = logic.BaseHero.ActState;
 using Stage = logic.Stage;
 
@@ -11,8 +12,6 @@ namespace Game.Tests
     // The rules BaseHero rests on (landing, the pass-through window, the respawn lane, jump refusals) and the factories' names and obstacle hits.
     public class HeroRulesTests
     {
-        const string Launch = "wait 5\ntap\nwait 3\nclick /Game/SelectHero/Inside/Ddotty\nclick /Game/SelectHero/Inside/Ddotty\nclick /Game/YesNo/Inside/Yes\nwait 6\n";
-        const string Go = "click /Game/ReadyHeartChecker/Inside/Start/Go\n";
         const string Up = "press /Interface/UpBtn\nrelease /Interface/UpBtn\n";
         const string Down = "press /Interface/DownBtn\nrelease /Interface/DownBtn\n";
 

@@ -78,20 +78,13 @@ namespace Game.Tests
         [Fact]
         public void TesterRoleFromTheServerUnlocksEveryStage()
         {
-            try
-            {
-                var play = new Play();
-                PlayerPrefs.SetString("SRID", "tester");
-                File.WriteAllText(Path.Combine(global::Player.DataDir, "server-state.json"),
-                    "{\"users\":{\"tester\":{\"role\":\"Tester\",\"logins\":0,\"focusTime\":0}},\"confirms\":{},\"purchases\":[]}");
-                string shown = play.Run(NewHero + "click /Game/ReadyHeartChecker/Inside/BackBtn\nwait 3\n"
-                    + "print /Game/SelectStage/Inside/Scroll/Viewport/Content/Page1/StageItem(Clone)#4/Locked");
-                Assert.Contains("Locked (inactive)", shown);
-            }
-            finally
-            {
-                Settings.unlockAll = false;
-            }
+            var play = new Play();
+            PlayerPrefs.SetString("SRID", "tester");
+            File.WriteAllText(Path.Combine(global::Player.DataDir, "server-state.json"),
+                "{\"users\":{\"tester\":{\"role\":\"Tester\",\"logins\":0,\"focusTime\":0}},\"confirms\":{},\"purchases\":[]}");
+            string shown = play.Run(NewHero + "click /Game/ReadyHeartChecker/Inside/BackBtn\nwait 3\n"
+                + "print /Game/SelectStage/Inside/Scroll/Viewport/Content/Page1/StageItem(Clone)#4/Locked");
+            Assert.Contains("Locked (inactive)", shown);
         }
     }
 }

@@ -1,6 +1,7 @@
 using logic;
 using logic.level;
 using Xunit;
+using static Game.Tests.Play;
 using Stage = logic.Stage;
 
 namespace Game.Tests
@@ -9,7 +10,6 @@ namespace Game.Tests
     // "img" placements are not covered: the Texture2D stand-in of Resources.Load has no pixels (0x0).
     public class LevelDataTests
     {
-        internal const string Launch = "wait 5\ntap\nwait 3\nclick /Game/SelectHero/Inside/Ddotty\nclick /Game/SelectHero/Inside/Ddotty\nclick /Game/YesNo/Inside/Yes\nwait 6\n";
 
         // A Player on the first stage's Ready screen: its scene and current stage let more stages be built.
         internal static Play Launched()

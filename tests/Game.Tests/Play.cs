@@ -10,6 +10,11 @@ namespace Game.Tests
     // Runs the game from ManagerScript.Start in a fresh Player with its own data folder.
     public sealed class Play
     {
+        // Command snippets: the title after the intro, a new player's first stage (hero DT) up to its Ready screen, Go.
+        public const string Title = "wait 5\ntap\nwait 3\n";
+        public const string Launch = Title + "click /Game/SelectHero/Inside/Ddotty\nclick /Game/SelectHero/Inside/Ddotty\nclick /Game/YesNo/Inside/Yes\nwait 6\n";
+        public const string Go = "click /Game/ReadyHeartChecker/Inside/Start/Go\n";
+
         readonly StringWriter _out = new StringWriter();
         public readonly Player Player;
 

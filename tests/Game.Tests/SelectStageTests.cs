@@ -2,6 +2,7 @@ using logic;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -12,7 +13,6 @@ namespace Game.Tests
         const string Hero = "/Game/SelectHero/Inside/";
         const string Tiles = In + "Scroll/Viewport/Content/Page1/";
         const string Chapters = In + "SelectChapter/Back/Scroll/Viewport/Content/Page1/";
-        const string Title = "wait 5\ntap\nwait 3\n";
         const string NewHero = "wait 5\ntap\nwait 2\nclick " + Hero + "SG\nclick " + Hero + "SG\nclick /Game/YesNo/Inside/Yes\nwait 3\n";
         // From a stage's Ready screen back to stage select, which is not forced into the first stage.
         const string ReadyBack = "click /Game/ReadyHeartChecker/Inside/BackBtn\nwait 3\n";
@@ -106,30 +106,23 @@ namespace Game.Tests
         [Fact]
         public void OptionsSwitchAndTheSecretMakesTheHeroChangeable()
         {
-            try
-            {
-                var play = Saved();
-                play.Run(Title + "click " + In + "ChapterInfo/OptionBtn");
-                Assert.True(Shown("/Game/Option"));
-                string set = play.Run("click /Game/Option/Inside/Left/Off\nclick /Game/Option/Inside/Sound/On\n"
-                    + "click /Game/Option/Inside/Music/On\nprint /Game/Option/Inside/Left\nprefs");
-                Assert.Contains("Text: Left-hand mode", set);
-                Assert.Contains("OptionLeftHand = 1\nOptionMusic = 0\nOptionSound = 0", set);
-                play.Run("click " + In + "ChapterInfo/OptionBtn");
-                Assert.False(Shown("/Game/Option"));
-                play.Run("click " + In + "ChapterInfo/OptionBtn\nclick /Game/Option/Inside/Secret\nclick /Game/Option/Inside/Close");
-                Assert.False(Shown("/Game/Option"));
-                // With the hero changeable the title asks for a hero again; stage 1 is cleared, so the pick reloads stage select.
-                play.Run(ToTitle + "tap\nwait 3");
-                Assert.True(Shown("/Game/SelectHero"));
-                string reload = play.Run("click " + Hero + "PH\nclick " + Hero + "PH\nclick /Game/YesNo/Inside/Yes\nwait 2\nprefs");
-                Assert.Equal("SELECTSTAGE", play.Scene);
-                Assert.Contains("Hero = 4", reload);
-            }
-            finally
-            {
-                Settings.unlockAll = Settings.changeHero = Settings.infiniteRefillHearts = false;
-            }
+            var play = Saved();
+            play.Run(Title + "click " + In + "ChapterInfo/OptionBtn");
+            Assert.True(Shown("/Game/Option"));
+            string set = play.Run("click /Game/Option/Inside/Left/Off\nclick /Game/Option/Inside/Sound/On\n"
+                + "click /Game/Option/Inside/Music/On\nprint /Game/Option/Inside/Left\nprefs");
+            Assert.Contains("Text: Left-hand mode", set);
+            Assert.Contains("OptionLeftHand = 1\nOptionMusic = 0\nOptionSound = 0", set);
+            play.Run("click " + In + "ChapterInfo/OptionBtn");
+            Assert.False(Shown("/Game/Option"));
+            play.Run("click " + In + "ChapterInfo/OptionBtn\nclick /Game/Option/Inside/Secret\nclick /Game/Option/Inside/Close");
+            Assert.False(Shown("/Game/Option"));
+            // With the hero changeable the title asks for a hero again; stage 1 is cleared, so the pick reloads stage select.
+            play.Run(ToTitle + "tap\nwait 3");
+            Assert.True(Shown("/Game/SelectHero"));
+            string reload = play.Run("click " + Hero + "PH\nclick " + Hero + "PH\nclick /Game/YesNo/Inside/Yes\nwait 2\nprefs");
+            Assert.Equal("SELECTSTAGE", play.Scene);
+            Assert.Contains("Hero = 4", reload);
         }
     }
 }

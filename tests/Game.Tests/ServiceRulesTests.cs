@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using logic;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -11,9 +12,7 @@ namespace Game.Tests
     public class ServiceRulesTests
     {
         const string In = "/Game/SelectStage/Inside/";
-        const string Title = "wait 5\ntap\nwait 3\n";
         const string Ready = "/Game/ReadyHeartChecker/Inside/";
-        const string Go = "click " + Ready + "Start/Go\n";
         const string Back = "click /Game/Complete/Back\nwait 1\nanim /Game/Complete Off\nwait 3\nanim /Game/Complete Idle\n";
 
         static string Tile(int n) => "click " + In + "Scroll/Viewport/Content/Page1/StageItem(Clone)#" + n + "/Back\nwait 4\n";
@@ -57,39 +56,32 @@ namespace Game.Tests
         [Fact]
         public void TheEventReadyScreenRefusesGoOnceTheLimitIsReachedOrTheEndHasPassed()
         {
-            try
+            foreach (bool full in new[] { true, false })
             {
-                foreach (bool full in new[] { true, false })
+                var play = Saved();
+                SettingsForNetwork.isTestNotice = true;
+                string others = string.Join(",", Enumerable.Range(0, 99).Select(i => "\"p" + i + "\""));
+                File.WriteAllText(Path.Combine(global::Player.DataDir, "server-state.json"),
+                    "{\"users\":{},\"confirms\":{\"1796860800000\":[" + others + "]},\"purchases\":[]}");
+                Notice.Detail notice = ToNotice(play);
+                Assert.Contains("Text: 99 / 100", play.Run("wait 3\nprint " + In + "ChapterInfo/Notice/Info"));
+                if (full)
                 {
-                    var play = Saved();
-                    SettingsForNetwork.isTestNotice = true;
-                    string others = string.Join(",", Enumerable.Range(0, 99).Select(i => "\"p" + i + "\""));
-                    File.WriteAllText(Path.Combine(global::Player.DataDir, "server-state.json"),
-                        "{\"users\":{},\"confirms\":{\"1796860800000\":[" + others + "]},\"purchases\":[]}");
-                    Notice.Detail notice = ToNotice(play);
-                    Assert.Contains("Text: 99 / 100", play.Run("wait 3\nprint " + In + "ChapterInfo/Notice/Info"));
-                    if (full)
-                    {
-                        string error;
-                        Server.GameServer.Handle("https://game-api.example/prod/confirmnotice", System.Text.Encoding.UTF8.GetBytes(
-                            "{\"srid\": \"p99\", \"timestamp\": 1796860800000}"), new Dictionary<string, string> { { "x-api-key", "k" } }, out error);
-                    }
-                    else
-                    {
-                        notice.endTimestamp = PastMs;
-                    }
-                    string shown = play.Run("click " + In + "ChapterInfo/Notice/Confirms/ConfirmEventStage\nwait 6\nprint " + Ready + "StageTitle\nprint "
-                        + Ready + "Start\n" + Go + "wait 3\nprefs");
-                    Assert.Equal("GAME", play.Scene);
-                    Assert.Contains(full ? "Rewards given: 100 / 100\\nTime left: over an hour" : "Rewards given: 99 / 100\\nTime left: 0 s", shown);
-                    Assert.Contains("This event is over.", shown);
-                    Assert.Contains("Text: OVER", shown);
-                    Assert.DoesNotContain("PlayHearts", shown);
+                    string error;
+                    Server.GameServer.Handle("https://game-api.example/prod/confirmnotice", System.Text.Encoding.UTF8.GetBytes(
+                        "{\"srid\": \"p99\", \"timestamp\": 1796860800000}"), new Dictionary<string, string> { { "x-api-key", "k" } }, out error);
                 }
-            }
-            finally
-            {
-                SettingsForNetwork.isTestNotice = false;
+                else
+                {
+                    notice.endTimestamp = PastMs;
+                }
+                string shown = play.Run("click " + In + "ChapterInfo/Notice/Confirms/ConfirmEventStage\nwait 6\nprint " + Ready + "StageTitle\nprint "
+                    + Ready + "Start\n" + Go + "wait 3\nprefs");
+                Assert.Equal("GAME", play.Scene);
+                Assert.Contains(full ? "Rewards given: 100 / 100\\nTime left: over an hour" : "Rewards given: 99 / 100\\nTime left: 0 s", shown);
+                Assert.Contains("This event is over.", shown);
+                Assert.Contains("Text: OVER", shown);
+                Assert.DoesNotContain("PlayHearts", shown);
             }
         }
 
@@ -97,25 +89,18 @@ namespace Game.Tests
         [Fact]
         public void UnlockAllOpensEveryChapterWithoutRewardOrOpeningNotice()
         {
-            try
-            {
-                var play = Saved();
-                Settings.unlockAll = true;
-                string shown = play.Run(Title + "print /Game/Confirm/Inside/Desc\nclick " + In + "BackBtn\nclick " + In
-                    + "SelectChapter/Back/Scroll/Viewport/Content/Page1/ChapterItem(Clone)#2\nprint " + In + "ChapterInfo/ChapterDesc\nprint "
-                    + In + "Scroll/Viewport/Content/Page1\nprefs");
-                Assert.DoesNotContain("Desc: ", shown.Substring(0, shown.IndexOf("ChapterDesc")));
-                Assert.Contains("ChapterDesc: Spring Valley", shown);
-                Assert.DoesNotContain("Locked\n", shown);
-                Assert.DoesNotContain("Stage.W2", shown);
-                Assert.DoesNotContain("Diamonds", shown);
-                play.Run("click " + In + "Scroll/Viewport/Content/Page1/StageItem(Clone)#2/Back\nwait 4");
-                Assert.Equal("GAME", play.Scene);
-            }
-            finally
-            {
-                Settings.unlockAll = false;
-            }
+            var play = Saved();
+            Settings.unlockAll = true;
+            string shown = play.Run(Title + "print /Game/Confirm/Inside/Desc\nclick " + In + "BackBtn\nclick " + In
+                + "SelectChapter/Back/Scroll/Viewport/Content/Page1/ChapterItem(Clone)#2\nprint " + In + "ChapterInfo/ChapterDesc\nprint "
+                + In + "Scroll/Viewport/Content/Page1\nprefs");
+            Assert.DoesNotContain("Desc: ", shown.Substring(0, shown.IndexOf("ChapterDesc")));
+            Assert.Contains("ChapterDesc: Spring Valley", shown);
+            Assert.DoesNotContain("Locked\n", shown);
+            Assert.DoesNotContain("Stage.W2", shown);
+            Assert.DoesNotContain("Diamonds", shown);
+            play.Run("click " + In + "Scroll/Viewport/Content/Page1/StageItem(Clone)#2/Back\nwait 4");
+            Assert.Equal("GAME", play.Scene);
         }
 
         // A stage's first clear is logged once with its grade; the furthest stage started never goes back.

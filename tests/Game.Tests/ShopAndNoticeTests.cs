@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using logic;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -10,7 +11,6 @@ namespace Game.Tests
     public class ShopAndNoticeTests
     {
         const string In = "/Game/SelectStage/Inside/";
-        const string Title = "wait 5\ntap\nwait 3\n";
         const string Items = "/Game/BuyDiamonds/Inside/Scroll/Viewport/Content/";
         const string Shop = "click " + In + "Bottom/ShopBtn\nwait 1\n";
         const string Confirms = In + "ChapterInfo/Notice/Confirms/";
@@ -178,55 +178,41 @@ namespace Game.Tests
         [Fact]
         public void AnEventStageNoticeRunsItsStageAndPaysAThreeStarClear()
         {
-            try
-            {
-                var play = Saved(1);
-                SettingsForNetwork.isTestNotice = true;
-                string shown = play.Run(Title + "print " + In + "ChapterInfo/Notice/Info\n" + PlayEvent + "print /Game/ReadyHeartChecker/Inside/StageTitle\n"
-                    + EventBack + "print " + In + "ChapterInfo\nprefs");
-                Assert.Contains("Limit\n      Text: 0 / 100", shown);
-                Assert.Contains("EventTitle: Snow Dash", shown);
-                Assert.Contains("Desc: Event cleared! You are 1 of 100.\\n300 coins", shown);
-                Assert.Equal("SELECTSTAGE", play.Scene);
-                Assert.Contains("Text: 1 / 100", shown);
-                Assert.Contains("Noti (inactive)", shown);
-                Assert.Contains("Stage.EVENT.E1.BestGrade = 3", shown);
-                Assert.Contains("VillageCoins = 360", shown);
-            }
-            finally
-            {
-                SettingsForNetwork.isTestNotice = false;
-            }
+            var play = Saved(1);
+            SettingsForNetwork.isTestNotice = true;
+            string shown = play.Run(Title + "print " + In + "ChapterInfo/Notice/Info\n" + PlayEvent + "print /Game/ReadyHeartChecker/Inside/StageTitle\n"
+                + EventBack + "print " + In + "ChapterInfo\nprefs");
+            Assert.Contains("Limit\n      Text: 0 / 100", shown);
+            Assert.Contains("EventTitle: Snow Dash", shown);
+            Assert.Contains("Desc: Event cleared! You are 1 of 100.\\n300 coins", shown);
+            Assert.Equal("SELECTSTAGE", play.Scene);
+            Assert.Contains("Text: 1 / 100", shown);
+            Assert.Contains("Noti (inactive)", shown);
+            Assert.Contains("Stage.EVENT.E1.BestGrade = 3", shown);
+            Assert.Contains("VillageCoins = 360", shown);
         }
 
         [Fact]
         public void AnEventStageMissedOrAtItsLimitPaysNothing()
         {
-            try
-            {
-                var play = Saved(1);
-                SettingsForNetwork.isTestNotice = true;
-                string missed = play.Run(Title + PlayEvent + "wait 0.5\npress /Interface/UpBtn\nwait 0.2\nrelease /Interface/UpBtn\n" + EventBack + "prefs");
-                Assert.Equal("GAME", play.Scene);
-                Assert.Contains("TotalPlayCount = 2", missed);
-                Assert.DoesNotContain("isConfirmed", missed);
-                Assert.Contains("VillageCoins = 0", missed);
+            var play = Saved(1);
+            SettingsForNetwork.isTestNotice = true;
+            string missed = play.Run(Title + PlayEvent + "wait 0.5\npress /Interface/UpBtn\nwait 0.2\nrelease /Interface/UpBtn\n" + EventBack + "prefs");
+            Assert.Equal("GAME", play.Scene);
+            Assert.Contains("TotalPlayCount = 2", missed);
+            Assert.DoesNotContain("isConfirmed", missed);
+            Assert.Contains("VillageCoins = 0", missed);
 
-                play = Saved(1);
-                SettingsForNetwork.isTestNotice = true;
-                string others = string.Join(",", Enumerable.Range(0, 100).Select(i => "\"p" + i + "\""));
-                File.WriteAllText(Path.Combine(global::Player.DataDir, "server-state.json"),
-                    "{\"users\":{},\"confirms\":{\"1796860800000\":[" + others + "]},\"purchases\":[]}");
-                string full = play.Run(Title + "print " + In + "ChapterInfo\nclick " + Confirms + "ConfirmEventStage\nwait 3");
-                Assert.Contains("Text: 100 / 100", full);
-                Assert.Contains("Noti (inactive)", full);
-                Assert.Contains("ConfirmEventStage is not active and interactable", full);
-                Assert.Equal("SELECTSTAGE", play.Scene);
-            }
-            finally
-            {
-                SettingsForNetwork.isTestNotice = false;
-            }
+            play = Saved(1);
+            SettingsForNetwork.isTestNotice = true;
+            string others = string.Join(",", Enumerable.Range(0, 100).Select(i => "\"p" + i + "\""));
+            File.WriteAllText(Path.Combine(global::Player.DataDir, "server-state.json"),
+                "{\"users\":{},\"confirms\":{\"1796860800000\":[" + others + "]},\"purchases\":[]}");
+            string full = play.Run(Title + "print " + In + "ChapterInfo\nclick " + Confirms + "ConfirmEventStage\nwait 3");
+            Assert.Contains("Text: 100 / 100", full);
+            Assert.Contains("Noti (inactive)", full);
+            Assert.Contains("ConfirmEventStage is not active and interactable", full);
+            Assert.Equal("SELECTSTAGE", play.Scene);
         }
 
         [Fact]

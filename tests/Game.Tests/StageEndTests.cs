@@ -1,6 +1,7 @@
 using System.Text.RegularExpressions;
 using logic;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -9,8 +10,6 @@ namespace Game.Tests
     {
         const string NewHero = "wait 5\ntap\nwait 2\nclick /Game/SelectHero/Inside/Ddotty\nframes 10\n"
             + "click /Game/SelectHero/Inside/Ddotty\nframes 10\nclick /Game/YesNo/Inside/Yes\nwait 3\n";
-        const string Title = "wait 5\ntap\nwait 3\n";
-        const string Go = "click /Game/ReadyHeartChecker/Inside/Start/Go\n";
         const string ToPause = Go + "wait 3\npause on\npause off\n";
         const string Shop = "/Game/InterstageShop/InterstageShop/";
         const string ShopBuy = "/Game/ShopBuy/ShopBuy/";

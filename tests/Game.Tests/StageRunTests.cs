@@ -1,15 +1,14 @@
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
     // Building and running a stage (jobs J21-J28), each driven from launch through the Player.
     public class StageRunTests
     {
-        const string Launch = "wait 5\ntap\nwait 3\nclick /Game/SelectHero/Inside/Ddotty\nclick /Game/SelectHero/Inside/Ddotty\nclick /Game/YesNo/Inside/Yes\nwait 6\n";
         const string Ready = "/Game/ReadyHeartChecker/Inside";
-        const string Go = "click " + Ready + "/Start/Go\n";
         const string Up = "press /Interface/UpBtn\nrelease /Interface/UpBtn\n";
         const string Down = "press /Interface/DownBtn\nrelease /Interface/DownBtn\n";
         // The Complete screen's Back, its animator taken to Off and, for the next stage, back to Idle.

@@ -1,13 +1,12 @@
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
     // The stage's group views show its entities and effects under /Entities and /Effects.
     public class ViewTests
     {
-        const string Launch = "wait 5\ntap\nwait 3\nclick /Game/SelectHero/Inside/Ddotty\nclick /Game/SelectHero/Inside/Ddotty\nclick /Game/YesNo/Inside/Yes\nwait 6\n";
-        const string Go = "click /Game/ReadyHeartChecker/Inside/Start/Go\n";
         const string Show = "print /Entities\nprint /Effects\n";
 
         // Active objects of that name directly under /Entities or /Effects in what print showed.
