@@ -183,7 +183,8 @@ namespace logic
 
         // A chapter opens when the one before is cleared with starCountForClear stars, or when bought with diamonds.
         // A stage opens when the one before is cleared. Settings.unlockAll opens all, with no reward or notice.
-        // A chapter's first opening and first completion are marked once (chapter values Opened, Completed).
+        // A chapter's first opening and first completion are marked once (chapter values Opened, Completed);
+        // the last chapter's completion pays no reward: its popup only says that more are coming.
         private void refresh()
         {
             bool prevCompleted = true;
@@ -215,8 +216,8 @@ namespace logic
                 if (completed && PlayerData.getStageValue(chapter.id, "", "Completed") == 0)
                 {
                     PlayerData.setStageValue(chapter.id, "", "Completed", 1);
-                    NeedToGiveReward += chapter.rewardForClear;
                     if (i == _chapters.Count - 1) NeedToShowLastChapterClear = true;
+                    else NeedToGiveReward += chapter.rewardForClear;
                 }
                 prevCompleted = completed;
             }

@@ -64,6 +64,10 @@ namespace Game.Tests
             PlayerData.setStageValue("W2", "S1", "BestGrade", 2);
             PlayerData.setStageValue("W2", "S2", "Dist", 10000);
             PlayerData.setStageValue("W2", "S2", "BestGrade", 2);
+            new PortalToGame(null);
+            Assert.True(PortalToGame.NeedToShowLastChapterClear);
+            Assert.Equal(0, PortalToGame.NeedToGiveReward);
+            PlayerData.setStageValue("W2", "", "Completed", 0);
             string last = play.Run(Title + "print /Game/Confirm/Inside/Desc\nprefs");
             Assert.Contains("Desc: You cleared the last chapter! More are coming.", last);
             Assert.Contains("Stage.W2..Completed = 1", last);
