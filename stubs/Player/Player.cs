@@ -60,6 +60,9 @@ public class Player
 			}
 		}
 		foreach (var (path, w, h) in layout) ((RectTransform)GameObject.Find(path).transform).sizeDelta = new Vector2(w, h);
+		// The background's layers, whose children the code iterates: each has its left and right renderer.
+		for (int i = 1; i <= 3; i++)
+			foreach (string side in new[] { "left", "right" }) GameObject.Find("/Background/Layer" + i + "/" + side).AddComponent<SpriteRenderer>();
 		var bgm = new GameObject("BGM");
 		bgm.AddComponent<AudioSource>();
 		bgm.AddComponent<BGMScript>();

@@ -60,7 +60,7 @@ namespace UnityEngine
 			string ext = Path.GetExtension(f).ToLowerInvariant();
 			string n = Path.GetFileNameWithoutExtension(f);
 			if (ext == ".json" || ext == ".txt" || ext == ".bytes") return type.IsAssignableFrom(typeof(TextAsset)) ? new TextAsset(File.ReadAllBytes(f), n) : null;
-			if (ext == ".png" || ext == ".jpg") return type.IsAssignableFrom(typeof(Texture2D)) ? Resources.Placeholder(typeof(Texture2D), n) : type == typeof(Sprite) ? Resources.Placeholder(type, n) : null;
+			if (ext == ".png" || ext == ".jpg") return type == typeof(Texture2D) ? Resources.ReadImage(f) : type.IsAssignableFrom(typeof(Texture2D)) ? Resources.Placeholder(typeof(Texture2D), n) : type == typeof(Sprite) ? Resources.Placeholder(type, n) : null;
 			return Resources.Placeholder(type == typeof(Object) ? typeof(GameObject) : type, n);
 		}
 		public void Unload(bool unloadAllLoadedObjects) => _unloaded = true;

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using StbImageSharp;
 
 namespace UnityEngine
 {
@@ -26,6 +27,7 @@ namespace UnityEngine
 	{
 		Color32[] _pixels;
 		public Texture2D(int width, int height) { this.width = width; this.height = height; _pixels = new Color32[width * height]; }
+		internal Texture2D(int width, int height, Color32[] pixels) : this(width, height) { _pixels = pixels; }
 		public Color32[] GetPixels32() => (Color32[])_pixels.Clone();
 	}
 
@@ -52,7 +54,7 @@ namespace UnityEngine
 
 	public class RuntimeAnimatorController : Object { }
 
-	/// <summary>Reads the Resources folder beside the binaries: text files are TextAssets; art is a blank placeholder.</summary>
+	/// <summary>Reads the Resources folder beside the binaries: text files are TextAssets, a Texture2D has its PNG's pixels; other art is a blank placeholder.</summary>
 	public static class Resources
 	{
 		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
@@ -67,7 +69,8 @@ namespace UnityEngine
 		{
 			string key = type.FullName + ":" + path;
 			if (cache.TryGetValue(key, out Object o) && o) return o;
-			o = type.IsAssignableFrom(typeof(TextAsset)) ? ReadText(path) : Placeholder(type, LastPart(path));
+			o = type.IsAssignableFrom(typeof(TextAsset)) ? ReadText(path)
+				: type == typeof(Texture2D) ? ReadImage(Path.Combine(Folder, path + ".png")) : Placeholder(type, LastPart(path));
 			if (o != null) cache[key] = o;
 			return o;
 		}
@@ -100,6 +103,21 @@ namespace UnityEngine
 				if (File.Exists(f)) return new TextAsset(File.ReadAllBytes(f), LastPart(path));
 			}
 			return null;
+		}
+
+		/// <summary>The image file's pixels, bottom row first as GetPixels32 gives them; null when the file is missing.</summary>
+		internal static Texture2D ReadImage(string file)
+		{
+			if (!File.Exists(file)) return null;
+			ImageResult image = ImageResult.FromMemory(File.ReadAllBytes(file), ColorComponents.RedGreenBlueAlpha);
+			int w = image.Width, h = image.Height;
+			var pixels = new Color32[w * h];
+			for (int i = 0; i < pixels.Length; i++)
+			{
+				int at = ((h - 1 - i / w) * w + i % w) * 4;
+				pixels[i] = new Color32(image.Data[at], image.Data[at + 1], image.Data[at + 2], image.Data[at + 3]);
+			}
+			return new Texture2D(w, h, pixels) { name = Path.GetFileNameWithoutExtension(file) };
 		}
 
 		/// <summary>A blank asset of the given kind, as missing art is (a prefab is a GameObject outside the scene).</summary>

@@ -7,7 +7,6 @@ using Stage = logic.Stage;
 namespace Game.Tests
 {
     // LevelSerializer's branches on the stages in LevelData/ (copied to Resources/test/) and on the shipped stages.
-    // "img" placements are not covered: the Texture2D stand-in of Resources.Load has no pixels (0x0).
     public class LevelDataTests
     {
 
@@ -102,6 +101,26 @@ namespace Game.Tests
             }
             finally { misc.G.random = saved; }
             Assert.Equal(2, orders.Count);
+        }
+
+        // The sprites of the background's layers in the scene, "-" for a layer that is off.
+        static string Layers() => string.Join(" ", Enumerable.Range(1, 3).Select(i =>
+            global::Player.Lookup("/Background/Layer" + i + "/left").GetComponent<UnityEngine.SpriteRenderer>() is var r && r.enabled ? r.sprite.name : "-"));
+
+        [Fact]
+        public void BackgroundLayersSwitchAtTheirSecondPositionAndAnImgPlacementBuildsWhatItsPixelsSay()
+        {
+            // W1/S1's layers: sky and hills from the start, sky and forest from unit 32 on.
+            Play play = Launched();
+            play.Run(Go + "wait 1");
+            Assert.Equal("sky hills -", Layers());
+            play.Run("wait 3");
+            Assert.Equal("sky forest -", Layers());
+
+            // W2/S2's second module is m2.png: ground on lanes 1-4 but for lane 3's hole at 40-42, four coins up each of lanes 1-3.
+            Stage stage = Build("level/W2/S2/stage");
+            Assert.Equal(new string('1', 39) + "7000" + new string('1', 21), Units(stage, 3).Substring(64));
+            Assert.Equal(6f + 12f, stage.EntityManager.getDeterminedItemCount("coin"));
         }
 
         [Fact]
