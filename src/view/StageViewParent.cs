@@ -1,7 +1,8 @@
 /*
- * Builds a stage's views: the background, lane and wall tiles, entities, effects and music, the
- * ready, complete, game-over and interstage-shop screens, and the popups the stage raises (pause,
- * buy coins, confirm, and the shop's lack-of-diamonds notice with the diamond shop it leads to).
+ * Builds a stage's views: the background, lane and wall tiles, entities, effects, the heroes and
+ * their pet, the status widgets and music, the ready, complete, game-over and interstage-shop
+ * screens, and the popups the stage raises (pause, buy coins, confirm, and the shop's
+ * lack-of-diamonds notice with the diamond shop it leads to).
  * preload shows every entity and effect the stage uses once, so their objects exist before the
  * run; the first update after it releases them.
  */
@@ -28,6 +29,8 @@ namespace view
             new WallsView(this, stage);
             _entitiesView = new EntitiesView(this, stage);
             _effectsView = new EffectsView(this, stage);
+            new HeroesView(this, stage);
+            new StageStatus(this, stage);
             new BGM(this, stage);
 
             _ready = new Ready(stage);

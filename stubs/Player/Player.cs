@@ -131,6 +131,7 @@ public class Player
 				case "quit": EngineLoop.SendApplicationMessage("OnApplicationQuit", null); break;
 				case "print": Print(arg); break;
 				case "anim": Anim(arg); break;
+				case "pos": _out.WriteLine(Lookup(arg) is GameObject g ? arg + " at " + g.transform.position : "pos: no object " + arg); break;
 				case "scene": _out.WriteLine(CurrentScene); break;
 				case "prefs":
 					foreach (KeyValuePair<string, object> p in PlayerPrefs.All)

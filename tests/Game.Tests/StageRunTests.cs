@@ -5,7 +5,7 @@ using static Game.Tests.Play;
 
 namespace Game.Tests
 {
-    // Building and running a stage (jobs J21-J28), each driven from launch through the Player.
+    // Building and running a stage (jobs J21-J28) and what its hero and status views show, each driven from launch through the Player.
     public class StageRunTests
     {
         const string Ready = "/Game/ReadyHeartChecker/Inside";
@@ -132,15 +132,21 @@ namespace Game.Tests
             Assert.Contains("CollectedMonsters.slime = 1", Prefs(play));
         }
 
-        // Buys the named boost at W1/S2's interstage shop, jumps onto the fire's lane and runs on.
-        static Play BuyAndRunIntoFire(string boost)
+        // Plays up to W1/S2's interstage shop and gives the commands that buy the named boost there.
+        static string BuyAtShop(Play play, string boost)
         {
-            var play = new Play();
             misc.G.random = new System.Random(3);
             string shop = play.Run(Launch + ToShop);
             Match m = Regex.Match(shop, @"(Item\d)\n\s*Name: " + boost + "\n");
             Assert.True(m.Success, boost + " not offered:\n" + shop);
-            play.Run("click /Game/InterstageShop/InterstageShop/" + m.Groups[1].Value + "\nclick /Game/ShopBuy/ShopBuy/Buy\nwait 0.5\n" + Up + "wait 10");
+            return "click /Game/InterstageShop/InterstageShop/" + m.Groups[1].Value + "\nclick /Game/ShopBuy/ShopBuy/Buy\nwait 0.5\n";
+        }
+
+        // Buys the named boost at W1/S2's interstage shop, jumps onto the fire's lane and runs on.
+        static Play BuyAndRunIntoFire(string boost)
+        {
+            var play = new Play();
+            play.Run(BuyAtShop(play, boost) + Up + "wait 10");
             return play;
         }
 
@@ -174,6 +180,67 @@ namespace Game.Tests
             play.Run(Launch + ToS4 + Go + "wait 14");
             Assert.Contains("Result: 4 : 4", play.Run("print /Game/Complete/CompleteInfo"));
             Assert.Contains("CollectedMonsters.slime = 4", Prefs(play));
+        }
+
+        // The heroes view: the hero and the rival stand where their bodies are, the rival's chat shows
+        // on the Ready and Complete screens, an up press lifts the hero's object a lane, and the hero
+        // blinks while it is invincible after a respawn.
+        [Fact]
+        public void TheHeroAndRivalAreShownWhereTheyRunWithTheRivalsChatAndTheHeroBlinksAfterARespawn()
+        {
+            var play = new Play();
+            string ready = play.Run(Launch + ToS4 + "print /Entities/OtherHero\npos /Entities/Hero\npos /Entities/OtherHero\n");
+            Assert.Contains("OtherHero\n  Chat\n    Text: Catch me if you can!", ready);
+            Assert.Equal(At(ready, 0), At(ready, 1));
+            Assert.Contains("Chat\n    Text: Not bad!", play.Run(Go + "wait 14\nprint /Entities/OtherHero"));
+
+            play = new Play();
+            string lanes = play.Run(Launch + Go + "wait 1\n" + Up + "wait 1\npos /Entities/Hero\n" + Up + "wait 1\npos /Entities/Hero");
+            Assert.Equal(logic.Common.lanesYDistance, At(lanes, 1).y - At(lanes, 0).y, 1);
+
+            play = new Play();
+            play.Run(BuyAtShop(play, "Heart") + Up);
+            var hero = global::Player.Lookup("/Entities/Hero").GetComponent<SpriteRenderer>();
+            int hidden = 0;
+            for (int i = 0; i < 600; i++)
+            {
+                play.Run("frames 1");
+                if (!hero.enabled) hidden++;
+            }
+            Assert.InRange(hidden, 30, 180);
+            Assert.True(hero.enabled);
+        }
+
+        // The n-th position that pos printed.
+        static Vector3 At(string printed, int n)
+        {
+            Match m = Regex.Matches(printed, @" at \(([-\d.]+), ([-\d.]+), ([-\d.]+)\)")[n];
+            return new Vector3(float.Parse(m.Groups[1].Value), float.Parse(m.Groups[2].Value), float.Parse(m.Groups[3].Value));
+        }
+
+        // The status view: lives, coins, distance and the goal's count follow the run; a time goal's
+        // timer runs and stops at the goal; a shop boost shows under Boost and its alert comes 3 s
+        // before its 30 s end.
+        [Fact]
+        public void TheStatusWidgetsFollowTheRunTheTimerAndTheBoosts()
+        {
+            var play = new Play();
+            string run = play.Run(Launch + Go + "wait 2\nprint /Status/Fadable");
+            Assert.Contains("Life: x 1\n  Dist: 16\n  Coin: 15\n  Timer (inactive): \n  GoalCount: 3/15\n  VS (inactive)", run);
+            Assert.Contains("Life: x 0", play.Run(Down + "wait 0.5\nprint /Status/Fadable/Goal"));
+
+            play = new Play();
+            string bought = play.Run(BuyAtShop(play, "x2") + "print /Status/Fadable\n");
+            Assert.Contains("GoalCount (inactive)", bought);
+            Assert.Contains("boostDoubleCoins\n      Alert (inactive)", bought);
+            string running = play.Run("wait 1\nprint /Status/Fadable/Timer");
+            string atGoal = play.Run("wait 16\nprint /Game/Complete/CompleteInfo/Result\nprint /Status/Fadable/Timer");
+            Assert.NotEqual(Regex.Match(bought, "Timer: .*").Value, running.Trim());
+            Assert.NotEqual(running, atGoal);
+            Assert.EndsWith(play.Run("wait 2\nprint /Status/Fadable/Timer"), atGoal);
+            Assert.Contains("boostDoubleCoins\n    Alert (inactive)", play.Run("wait 7\nprint /Status/Fadable/Boost"));
+            Assert.Contains("boostDoubleCoins\n    Alert\n", play.Run("wait 1.5\nprint /Status/Fadable/Boost"));
+            Assert.Contains("boostDoubleCoins (inactive)", play.Run("wait 3\nprint /Status/Fadable/Boost"));
         }
 
         [Fact]
