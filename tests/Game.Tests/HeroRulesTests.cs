@@ -12,8 +12,6 @@ namespace Game.Tests
     // The rules BaseHero rests on (landing, the pass-through window, the respawn lane, jump refusals) and the factories' names and obstacle hits.
     public class HeroRulesTests
     {
-        const string Up = "press /Interface/UpBtn\nrelease /Interface/UpBtn\n";
-        const string Down = "press /Interface/DownBtn\nrelease /Interface/DownBtn\n";
 
         static Stage Live => (Stage)typeof(ManagerScript).GetField("_stage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ManagerScript.This);
 

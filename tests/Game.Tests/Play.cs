@@ -10,10 +10,16 @@ namespace Game.Tests
     // Runs the game from ManagerScript.Start in a fresh Player with its own data folder.
     public sealed class Play
     {
-        // Command snippets: the title after the intro, a new player's first stage (hero DT) up to its Ready screen, Go.
+        // Command snippets: the title after the intro, a new player's first stage (hero DT) up to its Ready screen, Go,
+        // the up and down buttons, the Complete screen's Back; the select-stage screen's inside.
         public const string Title = "wait 5\ntap\nwait 3\n";
         public const string Launch = Title + "click /Game/SelectHero/Inside/Ddotty\nclick /Game/SelectHero/Inside/Ddotty\nclick /Game/YesNo/Inside/Yes\nwait 6\n";
         public const string Go = "click /Game/ReadyHeartChecker/Inside/Start/Go\n";
+        public const string Up = "press /Interface/UpBtn\nrelease /Interface/UpBtn\n";
+        public const string Down = "press /Interface/DownBtn\nrelease /Interface/DownBtn\n";
+        // The Complete screen's Back, its animator taken to Off and, for the next stage, back to Idle.
+        public const string Back = "click /Game/Complete/Back\nwait 1\nanim /Game/Complete Off\nwait 3\nanim /Game/Complete Idle\n";
+        public const string In = "/Game/SelectStage/Inside/";
 
         readonly StringWriter _out = new StringWriter();
         public readonly Player Player;

@@ -9,7 +9,6 @@ namespace Game.Tests
     // Hero choice, the forced first stage, stage tiles, the chapter drawer, back to the title and the options.
     public class SelectStageTests
     {
-        const string In = "/Game/SelectStage/Inside/";
         const string Hero = "/Game/SelectHero/Inside/";
         const string Tiles = In + "Scroll/Viewport/Content/Page1/";
         const string Chapters = In + "SelectChapter/Back/Scroll/Viewport/Content/Page1/";

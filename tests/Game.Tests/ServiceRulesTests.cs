@@ -11,9 +11,7 @@ namespace Game.Tests
     // screen, the testers' unlock, and the stage log's first clear and furthest stage.
     public class ServiceRulesTests
     {
-        const string In = "/Game/SelectStage/Inside/";
         const string Ready = "/Game/ReadyHeartChecker/Inside/";
-        const string Back = "click /Game/Complete/Back\nwait 1\nanim /Game/Complete Off\nwait 3\nanim /Game/Complete Idle\n";
 
         static string Tile(int n) => "click " + In + "Scroll/Viewport/Content/Page1/StageItem(Clone)#" + n + "/Back\nwait 4\n";
 

@@ -10,7 +10,6 @@ namespace Game.Tests
     // Google Play Games, the community and video hub, and the version prompt.
     public class ShopAndNoticeTests
     {
-        const string In = "/Game/SelectStage/Inside/";
         const string Items = "/Game/BuyDiamonds/Inside/Scroll/Viewport/Content/";
         const string Shop = "click " + In + "Bottom/ShopBtn\nwait 1\n";
         const string Confirms = In + "ChapterInfo/Notice/Confirms/";

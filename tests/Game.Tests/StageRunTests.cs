@@ -9,10 +9,6 @@ namespace Game.Tests
     public class StageRunTests
     {
         const string Ready = "/Game/ReadyHeartChecker/Inside";
-        const string Up = "press /Interface/UpBtn\nrelease /Interface/UpBtn\n";
-        const string Down = "press /Interface/DownBtn\nrelease /Interface/DownBtn\n";
-        // The Complete screen's Back, its animator taken to Off and, for the next stage, back to Idle.
-        const string Back = "click /Game/Complete/Back\nwait 1\nanim /Game/Complete Off\nwait 3\nanim /Game/Complete Idle\n";
         const string Tile = "click /Game/SelectStage/Inside/Scroll/Viewport/Content/Page1/StageItem(Clone)#";
         // A run of W1/S1 that takes the lane-2 coins (up after the first row, down before the hole).
         const string JumpRun = Go + "wait 2\n" + Up + "wait 0.6\n" + Down + "wait 10\n";
