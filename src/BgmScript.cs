@@ -79,11 +79,11 @@ public class BGMScript : MonoBehaviour {
 						_volume = _audioSource.volume;
 					}
 					_fFadeOut -= deltaTime * _fadeOutSpeed;
-					_audioSource.volume = _volume * Math.Max(0.0f, _fFadeOut);
 
 					if (_fFadeOut < _softFadeOutTarget) {
 						_fFadeOut = _softFadeOutTarget;
 					}
+					_audioSource.volume = _volume * Math.Max(0.0f, _fFadeOut);
 				}
 			} else if (_fFadeOut < 1.0f) {
 

@@ -779,11 +779,10 @@ namespace logic
 					// hit
 					if (!Settings.infiniteHearts && param == 0)
 					{
-						if (misc.G.random.Next(0, 2) == 0) shout(HeroShout.DIE1);
-						else shout(HeroShout.DIE2);
-						subLife(1);
-
 						if (_shieldCount <= 0) {
+							if (misc.G.random.Next(0, 2) == 0) shout(HeroShout.DIE1);
+							else shout(HeroShout.DIE2);
+							subLife(1);
 							_actNext = ActState.DONOTHING;
 							_act = ActState.DEAD;
 							_spawnSeq = _lastSeq + (uint)(Common.heroRespawnIntervalSec / Common.fixedDeltaTime);

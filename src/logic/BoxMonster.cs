@@ -107,8 +107,9 @@ public class BoxMonster : FallingDownMonster {
 	public override void reset(Platform platform, phys.BodyId id, Floor floor, string name, UnitPos pos, string itemsHit, string itemsDead) {
 		base.reset(platform, id, floor, name, pos, itemsHit, itemsDead);
 
-		// setup switches on Name and only writes the fields its case lists. Fields that a case
-		// leaves out keep whatever this object held before.
+		// setup clears the flee flags and both velocities, then switches on Name and only writes
+		// the fields its case lists. Other fields that a case leaves out keep whatever this object
+		// held before.
 		setup();
 		_pushAwayMove.reset();
 		// Cleared so a reused box does not notify an earlier listener. setFuncState must be called
@@ -250,6 +251,10 @@ public class BoxMonster : FallingDownMonster {
 	private void setup() {
 		Shadow = true;
 		_openBoxEffectPosY = 0.34f;
+		_isNeededToRunAway = false;
+		_isNeededToWaitAfterRunAway = false;
+		_runVelocity = Vector3.zero;
+		_runAwayVelocity = Vector3.zero;
 
         switch(Name) {
 		case "CoinBox":
@@ -449,8 +454,8 @@ public class BoxMonster : FallingDownMonster {
 			_pushDieUnitLength = 6;
 			_pushDieTimeSec = 0.3f;
 			break;
-		// Names not listed above leave the wake distance and both velocities at their previous
-		// values.
+		// Names not listed above leave the wake distance at its previous value and both
+		// velocities at zero.
 		default:
 			setupHP(1);
 			_isNeededToRunAway = false;

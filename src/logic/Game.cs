@@ -630,6 +630,9 @@ namespace logic
             {
                 PlayerData.addCollectedMonsters(pair.Key, pair.Value);
             }
+
+            _collectedItems.Clear();
+            _collectedMonsters.Clear();
         }
 
         private void setupOtherHeroes(logic.level.StageConfig config)

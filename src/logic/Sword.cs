@@ -107,7 +107,7 @@ namespace logic
                 uint monsterUnitPos = (uint)monster.CurrentUnitPos;
                 if (!typeof(FlyingMonster).IsAssignableFrom(body.GetType()))
                 {
-                    if (heroUnitPos > monsterUnitPos || heroUnitPos < monsterUnitPos - 3)
+                    if (heroUnitPos > monsterUnitPos || heroUnitPos + 3 < monsterUnitPos)
                     {
                         continue;
                     }
@@ -167,7 +167,7 @@ namespace logic
 
                 // hit 유닛포스 체크
                 uint monsterUnitPos = (uint)monster.CurrentUnitPos;
-                if (heroUnitPos > monsterUnitPos || heroUnitPos < monsterUnitPos - 3)
+                if (heroUnitPos > monsterUnitPos || heroUnitPos + 3 < monsterUnitPos)
                 {
                     continue;
                 }

@@ -17,6 +17,7 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) => _calls.Add(call);
+		public void RemoveListener(UnityAction call) => _calls.Remove(call);
 		public void Invoke() { foreach (Delegate d in _calls.ToArray()) ((UnityAction)d)(); }
 	}
 

@@ -52,6 +52,16 @@ namespace Game.Tests
             Assert.False(slime.gotHit(1, 5));
             play.Run("wait 0.1");
             Assert.Equal((2, 4), (dead, CoinsOn(stage, lane)));
+
+            // A box the pool gives back under a Std name keeps nothing of the RedBox it was: knocked back, it stands.
+            Monster.Create(stage, (phys.BodyId)5002u, lane, "RedBox", at).release();
+            Monster std = Monster.Create(stage, (phys.BodyId)5002u, lane, "StdPurpleTrsBox", stage.Hero.CurrentUnitPos + 8);
+            stage.addBody(phys.GID.entity, std);
+            Assert.True(std.gotHit(1, 6));
+            play.Run("wait 0.5");
+            float x = std.Transform.position.x;
+            play.Run("wait 0.3");
+            Assert.Equal(x, std.Transform.position.x);
             play.Run("wait 12");
             Assert.Contains("CollectedMonsters.slime = 1", play.Run("prefs"));
         }

@@ -148,18 +148,19 @@ namespace Game.Tests
             }
         }
 
-        // Placed on the hero's lane: the banana peel slides it on at 0.6 of its speed, the poop knocks it up, neither costs
-        // a life; the trap costs one and kills.
+        // Placed on the hero's lane: a trap takes the shield and no life; the banana peel slides the hero on at 0.6 of its
+        // speed, the poop knocks it up, neither costs a life; the trap then costs one and kills.
         [Fact]
-        public void ABananaPeelSlidesAndPoopKnocksUpForNoLifeWhileATrapKills()
+        public void ABananaPeelSlidesAndPoopKnocksUpForNoLifeWhileATrapTakesTheShieldThenKills()
         {
             var play = new Play();
             play.Run(Launch + Go + "wait 0.5");
             Stage stage = Live;
             Hero hero = stage.Hero;
             long at = hero.CurrentUnitPos;
-            string[] names = { "BananaPeel", "Poop", "Trap" };
-            for (int i = 0; i < 3; i++) stage.addBody(phys.GID.entity, Obstacle.Create(stage, (phys.BodyId)(uint)(5000 + i), 1, names[i], at + 3 + 7 * i));
+            stage.Game.boosts.turnOn(Boosts.Type.SHIELD);
+            string[] names = { "Trap", "BananaPeel", "Poop", "Trap" };
+            for (int i = 0; i < 4; i++) stage.addBody(phys.GID.entity, Obstacle.Create(stage, (phys.BodyId)(uint)(5000 + i), 1, names[i], at + 3 + 7 * i + (i > 0 ? 12 : 0)));
             int life = stage.Game.Life;
             var acts = new List<string>();
             hero.pushFuncActed(a => acts.Add(a + ":" + hero.CurrentActParam + ":" + (life - stage.Game.Life)));
@@ -169,7 +170,8 @@ namespace Game.Tests
                 play.Run("frames 1");
                 if (hero.CurrentActState == Act.HIT_BY && hero.CurrentActParam == 2) slid = hero.CurrentSpeedX;
             }
-            Assert.Equal(new[] { "HIT_BY:2:0", "RUN:0:0", "HIT_BY:3:0", "RUN:0:0", "HIT_BY:0:1" }, acts);
+            Assert.Equal(new[] { "HIT_BY:0:0", "RUN:0:0", "HIT_BY:2:0", "RUN:0:0", "HIT_BY:3:0", "RUN:0:0", "HIT_BY:0:1" }, acts);
+            Assert.False(stage.Game.boosts.isOn(Boosts.Type.SHIELD));
             Assert.Equal(Common.heroRunningSpeed * BananaPeel.basicBananaSpeedRate, slid, 4);
             Assert.True(hero.isDead());
         }

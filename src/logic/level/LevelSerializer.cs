@@ -120,7 +120,7 @@ namespace logic.level {
 
                 if (root == null) return false;
                 var module = new Module();
-                readModuleConfig(root, config.laneUnits, config.laneTypes, config.wallUnits, module.config, moduleFile, ok);
+                if (!readModuleConfig(root, config.laneUnits, config.laneTypes, config.wallUnits, module.config, moduleFile, ok)) return false;
                 module.config.laneUnitBase = config.laneUnitBase;
                 readAdditionalSnippets(root, module.snippets);
                 readSnippets(root, module.snippets);

@@ -138,12 +138,14 @@ namespace UnityEngine.UI.Extensions
             // a Button component.
             if (NextButton)
             { 
-                NextButton.GetComponent<Button>().onClick.AddListener(() => { NextScreen(); });
+                NextButton.GetComponent<Button>().onClick.RemoveListener(NextScreen);
+                NextButton.GetComponent<Button>().onClick.AddListener(NextScreen);
             }
 
             if (PrevButton)
             {
-                PrevButton.GetComponent<Button>().onClick.AddListener(() => { PreviousScreen(); });
+                PrevButton.GetComponent<Button>().onClick.RemoveListener(PreviousScreen);
+                PrevButton.GetComponent<Button>().onClick.AddListener(PreviousScreen);
             }
         }
 
