@@ -160,7 +160,8 @@ namespace Game.Tests
             long at = hero.CurrentUnitPos;
             stage.Game.boosts.turnOn(Boosts.Type.SHIELD);
             string[] names = { "Trap", "BananaPeel", "Poop", "Trap" };
-            for (int i = 0; i < 4; i++) stage.addBody(phys.GID.entity, Obstacle.Create(stage, (phys.BodyId)(uint)(5000 + i), 1, names[i], at + 3 + 7 * i + (i > 0 ? 12 : 0)));
+            int[] ahead = { 3, 22, 29, 36 };    // the banana peel comes after the 2 s that the shield's hit leaves the hero invincible
+            for (int i = 0; i < 4; i++) stage.addBody(phys.GID.entity, Obstacle.Create(stage, (phys.BodyId)(uint)(5000 + i), 1, names[i], at + ahead[i]));
             int life = stage.Game.Life;
             var acts = new List<string>();
             hero.pushFuncActed(a => acts.Add(a + ":" + hero.CurrentActParam + ":" + (life - stage.Game.Life)));
