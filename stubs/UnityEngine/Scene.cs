@@ -81,7 +81,7 @@ namespace UnityEngine
 			if (!add || type.IsInterface || type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) return null;
 			return AddComponent(type);
 		}
-		// Scene content is not written, so a missing component is added blank (DESIGN rule 3).
+		// Scene content is not written, so a missing component is added blank.
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T), true);
 		public T[] GetComponents<T>()
 		{
@@ -114,7 +114,7 @@ namespace UnityEngine
 		}
 
 		// A path with a leading "/" starts at a root object; any other path may start at any object.
-		// Missing objects along the path are created, and inactive ones are found too (DESIGN rule 3).
+		// Missing objects along the path are created, and inactive ones are found too.
 		public static GameObject Find(string name)
 		{
 			string[] parts = name.Split('/', StringSplitOptions.RemoveEmptyEntries);
@@ -230,7 +230,7 @@ namespace UnityEngine
 			else if (_go._inScene && wasActive != _go.activeInHierarchy) EngineLoop.ActiveChanged(_go, !wasActive);
 		}
 
-		// Children that the scene would hold appear blank on first use (DESIGN rule 3).
+		// Children that the scene would hold appear blank on first use.
 		public Transform GetChild(int index)
 		{
 			if (index < 0) throw new UnityException("Transform child out of bounds");

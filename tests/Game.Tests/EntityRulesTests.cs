@@ -6,7 +6,7 @@ using static Game.Tests.Play;
 
 namespace Game.Tests
 {
-    // The rules the entity jobs rest on: hits and drops, pickups under boosts, the goal's counts, the rival's replay.
+    // The entity rules: hits and drops, pickups under boosts, the goal's counts, the rival's replay.
     public class EntityRulesTests
     {
 

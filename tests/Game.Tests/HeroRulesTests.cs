@@ -113,7 +113,7 @@ namespace Game.Tests
             Assert.Equal(Act.RUN, hero.CurrentActState);
         }
 
-        // Each name the data may use gives the class its view casts to (data.md 3); an item's name gives its coin value.
+        // Each name the data may use gives the class its view casts to; an item's name gives its coin value.
         [Fact]
         public void TheFactoriesGiveEachNameItsClassAndEachItemItsValue()
         {

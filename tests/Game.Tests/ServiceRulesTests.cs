@@ -7,7 +7,7 @@ using static Game.Tests.Play;
 
 namespace Game.Tests
 {
-    // The rules the flow and service jobs rest on: a notice's end, an event stage's limit and end at its Ready
+    // The flow and service rules: a notice's end, an event stage's limit and end at its Ready
     // screen, the testers' unlock, and the stage log's first clear and furthest stage.
     public class ServiceRulesTests
     {

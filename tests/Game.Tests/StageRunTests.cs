@@ -5,7 +5,7 @@ using static Game.Tests.Play;
 
 namespace Game.Tests
 {
-    // Building and running a stage (jobs J21-J28) and what its hero and status views show, each driven from launch through the Player.
+    // Building and running a stage and what its hero and status views show, each driven from launch through the Player.
     public class StageRunTests
     {
         const string Ready = "/Game/ReadyHeartChecker/Inside";

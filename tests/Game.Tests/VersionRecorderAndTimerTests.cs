@@ -6,8 +6,8 @@ using R = logic.Version.CheckResult;
 
 namespace Game.Tests
 {
-    // First-commit rules the jobs rest on: the version check, the run recorder's file and the timer text.
-    public class FirstCommitRulesTests
+    // The version check, the run recorder's file and the timer text.
+    public class VersionRecorderAndTimerTests
     {
         [Fact]
         public void ANewerMajorOrMinorForcesABuildNeedsARevisionNotifiesElseLatest()
