@@ -50,11 +50,11 @@ public static class UI {
 		RectTransform rightSpecialBtn = (RectTransform)GameObject.Find("/Interface/RightSpecialBtn").transform;
 
 		float upBtnPositionX;
-		float upDownSpritePositionX;
+		float upBtnSprPositionX;
 		float downBtnPositionX;
-		float downDownSpritePositionX;
-		float sideSpecialBtnPositionX;
-		float sideSpecialDownPositionX;
+		float downBtnSprPositionX;
+		float leftSpecialBtnPositionX;
+		float rightSpecialBtnPositionX;
 		Vector2 upBtnAnchor;
 		Vector2 downBtnAnchor;
 		
@@ -67,11 +67,11 @@ public static class UI {
 			sideSpecialLeftAnchor = new Vector2(0.0f, 0.5f);
 			sideSpecialRightAnchor = new Vector2(1.0f, 0.5f);
 			upBtnPositionX = 3.2f;
-			upDownSpritePositionX = 0.9f;
+			upBtnSprPositionX = 0.9f;
 			downBtnPositionX = -3.2f;
-			downDownSpritePositionX = -0.9f;
-			sideSpecialBtnPositionX = 0.9f;
-			sideSpecialDownPositionX = -0.9f;
+			downBtnSprPositionX = -0.9f;
+			leftSpecialBtnPositionX = 0.9f;
+			rightSpecialBtnPositionX = -0.9f;
 
 		}
 		else
@@ -81,11 +81,11 @@ public static class UI {
 			sideSpecialLeftAnchor = new Vector2(0.0f, 0.5f);
 			sideSpecialRightAnchor = new Vector2(1.0f, 0.5f);
 			upBtnPositionX = -3.2f;
-			upDownSpritePositionX = -0.9f;
+			upBtnSprPositionX = -0.9f;
 			downBtnPositionX = 3.2f;
-			downDownSpritePositionX = 0.9f;
-			sideSpecialBtnPositionX = 0.9f;
-			sideSpecialDownPositionX = -0.9f;
+			downBtnSprPositionX = 0.9f;
+			leftSpecialBtnPositionX = 0.9f;
+			rightSpecialBtnPositionX = -0.9f;
 		}
 
 
@@ -116,15 +116,15 @@ public static class UI {
 		upBtn.anchoredPosition = new Vector2(upBtnPositionX, upBtn.anchoredPosition.y);
 		upBtnSub.anchoredPosition = new Vector2(upBtnPositionX, upBtnSub.anchoredPosition.y);
 		
-		upBtnSpr.anchoredPosition = new Vector2(upDownSpritePositionX, upBtnSpr.anchoredPosition.y);
+		upBtnSpr.anchoredPosition = new Vector2(upBtnSprPositionX, upBtnSpr.anchoredPosition.y);
 		
 		downBtn.anchoredPosition = new Vector2(downBtnPositionX, downBtn.anchoredPosition.y);
 		downBtnSub.anchoredPosition = new Vector2(downBtnPositionX, downBtnSub.anchoredPosition.y);
 		
-		downBtnSpr.anchoredPosition = new Vector2(downDownSpritePositionX, downBtnSpr.anchoredPosition.y);
+		downBtnSpr.anchoredPosition = new Vector2(downBtnSprPositionX, downBtnSpr.anchoredPosition.y);
 		
-		leftSpecialBtn.anchoredPosition = new Vector2(sideSpecialBtnPositionX, leftSpecialBtn.anchoredPosition.y);
+		leftSpecialBtn.anchoredPosition = new Vector2(leftSpecialBtnPositionX, leftSpecialBtn.anchoredPosition.y);
 		
-		rightSpecialBtn.anchoredPosition = new Vector2(sideSpecialDownPositionX, rightSpecialBtn.anchoredPosition.y);
+		rightSpecialBtn.anchoredPosition = new Vector2(rightSpecialBtnPositionX, rightSpecialBtn.anchoredPosition.y);
 	}
 }

@@ -202,8 +202,8 @@ namespace dialog {
       Settings.changeHero = true;
       Settings.infiniteRefillHearts = true;
 
-      Image showed = GameObject.Find("Game/Option/Option/SecretBtn").GetComponent<Image>();
-      showed.color = Color.red;
+      Image secretBtnImage = GameObject.Find("Game/Option/Option/SecretBtn").GetComponent<Image>();
+      secretBtnImage.color = Color.red;
     }
 
     void onOptionCloseClick()
@@ -239,10 +239,10 @@ namespace dialog {
     void onLeftHandToggled(bool value)
     {
       SoundManager.Instance().play(SoundManager.Instance().soundClick);
-      bool iLeft = value;
-      UI.setUpDownBtnPosition(iLeft);
-      PlayerData.setOptionLeftHand(iLeft ? 1 : 0);
-      AnalyticsManager.newDesignEventOptionIsLeft(iLeft);
+      bool isLeftHand = value;
+      UI.setUpDownBtnPosition(isLeftHand);
+      PlayerData.setOptionLeftHand(isLeftHand ? 1 : 0);
+      AnalyticsManager.newDesignEventOptionIsLeft(isLeftHand);
     }
 
     void onMusicToggled(bool value)

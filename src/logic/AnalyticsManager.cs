@@ -75,14 +75,14 @@ public static class AnalyticsManager {
 	}
 
 	public static void setHeroType(BaseHero.HeroType heroType) {
-		string text = null;
+		string heroTypeName = null;
 		switch(heroType) {
-			case BaseHero.HeroType.DT: text = "DT"; break;
-			case BaseHero.HeroType.SG: text = "SG"; break;
-			case BaseHero.HeroType.TK: text = "TK"; break;
-			case BaseHero.HeroType.PH: text = "PH"; break;
+			case BaseHero.HeroType.DT: heroTypeName = "DT"; break;
+			case BaseHero.HeroType.SG: heroTypeName = "SG"; break;
+			case BaseHero.HeroType.TK: heroTypeName = "TK"; break;
+			case BaseHero.HeroType.PH: heroTypeName = "PH"; break;
 		}
-		GameAnalytics.SetCustomDimension01(text);
+		GameAnalytics.SetCustomDimension01(heroTypeName);
 	}
 
 	////////////////////////////////////////////////

@@ -717,10 +717,10 @@ namespace logic
                 else if (curStage.type == "item" || curStage.type == "monster")
                 {
                     List<level.StageConfig.Goal.Condition> conditions = _goal.getGoal().conditions;
-                    int lastCondCountMS = conditions[conditions.Count - 1].count;
+                    int lastCondCount = conditions[conditions.Count - 1].count;
 
                     int lastPoints = loadedPlaydata.metaInfo.points;
-                    int deltaPoints = lastPoints - lastCondCountMS;
+                    int deltaPoints = lastPoints - lastCondCount;
 
                     for (int ii = 0; ii < conditions.Count; ++ii)
                     {

@@ -288,8 +288,8 @@ namespace logic
 				return 0;
 			}
 
-			int ii = grade - 1;
-			return _goal.rewards[ii];
+			int rewardIndex = grade - 1;
+			return _goal.rewards[rewardIndex];
 		}
 
 		private void refreshCurrentIndex()

@@ -294,12 +294,12 @@ namespace logic
             {
                 if (timestamp == Notice.CurrentNotice.timestamp)
                 {
-                    int num = 0;
-                    if (!int.TryParse(result, out num))
+                    int count = 0;
+                    if (!int.TryParse(result, out count))
                     {
-                        num = 0;
+                        count = 0;
                     }
-                    Notice.CurrentNotice.confCount = num;
+                    Notice.CurrentNotice.confCount = count;
                 }
             }
         }

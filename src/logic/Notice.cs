@@ -163,15 +163,15 @@ namespace logic
                                 {
                                     if (noticeJson.Keys.Contains("text"))
                                     {
-                                        int num = (int) noticeJson["type"];
+                                        int type = (int) noticeJson["type"];
                                         // Rejects type 0 and any type above the number of
                                         // NoticeType names, which is 5.
-                                        if ((num != 0) && (num <= Enum.GetNames(typeof(NoticeType)).Length))
+                                        if ((type != 0) && (type <= Enum.GetNames(typeof(NoticeType)).Length))
                                         {
                                             this._detail = new Detail();
                                             this._detail.timestamp = (long) noticeJson["timestamp"];
                                             this._detail.endTimestamp = (long) noticeJson["end"];
-                                            this._detail.type = num;
+                                            this._detail.type = type;
                                             this._detail.text = (string) noticeJson["text"];
                                             // Optional fields keep their defaults (null or 0) when
                                             // absent.
@@ -211,8 +211,7 @@ namespace logic
                                             {
                                                 this._detail.confCount = (int) noticeJson["confCount"];
                                             }
-                                            // 5 is NoticeType.EVENT_STAGE.
-                                            if (num == 5)
+                                            if (type == (int) NoticeType.EVENT_STAGE)
                                             {
                                                 // While an event stage bundle is loaded, the parsed
                                                 // notice stays in _detail but is not published as
