@@ -337,14 +337,14 @@ public class ManagerScript : MonoBehaviour
     _scene = Scene.GAME;
     _stage = new Stage();
     _stageViewParent = new StageViewParent();
-    logic.level.LevelSerializer lvlSlzer = new logic.level.LevelSerializer();
-    lvlSlzer.loadStage(stageFile, assetBundle);
-    _stage.initialize(lvlSlzer.getRandom(), isFollowingStage, isRestartedGame,
+    logic.level.LevelSerializer levelSerializer = new logic.level.LevelSerializer();
+    levelSerializer.loadStage(stageFile, assetBundle);
+    _stage.initialize(levelSerializer.getRandom(), isFollowingStage, isRestartedGame,
         _game);
-    lvlSlzer.applyAllToStageLogic(_stage);
+    levelSerializer.applyAllToStageLogic(_stage);
     _stage.locateCustomEntities();
     _stageViewParent.initialize(_stage);
-    lvlSlzer.applyAllToStageView(_stageViewParent);
+    levelSerializer.applyAllToStageView(_stageViewParent);
     _stageViewParent.preload();
 
     if (isFollowingStage)

@@ -11,7 +11,7 @@ public static class UI {
 		sceneSize = new Vector2(12.8f, 7.2f);
 
 		// Let the orthographic camera show exactly the area with 1280 * 720 resolution.
-		float ratio = (float)Screen.width / (float)Screen.height;
+		float ratio = (float)Screen.width / Screen.height;
 		if (ratio > 1)
 			ratio = 1 / ratio;
 		float comparingRatio = 720.0f / 1280.0f; // 0.5625f

@@ -345,8 +345,7 @@ namespace logic
 
         public void killMonster(string monsterName)
         {
-            int score = Common.ScoreForOneMonster;
-            gainScore(score);
+            gainScore(Common.ScoreForOneMonster);
             Goal.killMonster(monsterName);
             collectMonster(monsterName, 1);
         }
@@ -615,7 +614,7 @@ namespace logic
             }
 
             int length = _stageLength + Common.heroGoalPos - Common.heroStartPos;
-            float posToSec = (float)length/8f;
+            float posToSec = length/8f;
             _timeLimitMS = (int)(posToSec * 100f + 1.0f) + curGoal.limitTimeMS;
         }
 
