@@ -45,7 +45,7 @@ namespace logic
             this._attackTrigger = false;
             this.IsLeft = false;
 
-            _isVillage = !(this._platform is Village ? false : true);
+            _isVillage = this._platform is Village;
             if (_isVillage)
             {
                 _displacementFromHero = villageDisplacementRight;
@@ -171,7 +171,7 @@ namespace logic
             // 살짝 위아래 움직임
             if (_isVillage || !this._weaponHolder.isPrepared())
             {
-                y2 += (float)misc.Math.Sin((int)seq * 4) * 0.015f;
+                y2 += misc.Math.Sin((int)seq * 4) * 0.015f;
             }
 
             //  반영
@@ -181,7 +181,7 @@ namespace logic
             //  방향 전환
             if (_isVillage)
             {
-                float th = 1f / (float)Common.discreteRatio + 0.1f / (float)Common.discreteRatio;
+                float th = 1f / Common.discreteRatio + 0.1f / Common.discreteRatio;
                 if (x2 > x + th)
                 {
                     this.IsLeft = false;

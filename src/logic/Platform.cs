@@ -91,7 +91,7 @@ namespace logic
             //차선 생성
             _lanesCount = lanesCount;
             _lanes = new List<Lane>(lanesCount + 1);
-            _lanes.Insert((int)Floor.NONE, null);
+            _lanes.Insert(Floor.NONE, null);
             for (Floor floor = Floor.ONE; (int)floor < lanesCount + 1; ++floor)
             {
                 _lanes.Insert((int)floor, new Lane(Common.lanesInitialHeight, lanesInterval, floor));
@@ -101,7 +101,7 @@ namespace logic
             //벽 생성
             _wallsCount = wallsCount;
             _walls = new List<Wall>(wallsCount + 1);
-            _walls.Insert((int)Floor.NONE, null);
+            _walls.Insert(Floor.NONE, null);
             for (Floor floor = Floor.ONE; (int)floor < wallsCount + 1; ++floor)
             {
                 _walls.Insert((int)floor, new Wall(_random, Common.wallsInitialHeight, lanesInterval, floor));
@@ -312,8 +312,7 @@ namespace logic
 
         public int getVillageCoins()
         {
-            int coins = PlayerData.getVillageCoins();
-            return coins;
+            return PlayerData.getVillageCoins();
         }
 
         public void addVillageCoins(int i, AddCoinsChannel acc)
@@ -417,7 +416,7 @@ namespace logic
             PlayerData.setBoostAmount(name, c);
 
             String s = String.Format(Text.earnBoost, Text.boostNames[name], count.ToString("N0"), c.ToString("N0")); // {0}을(를) {1}개 획득했습니다.
-            _popupController.callIncidentFuncs((int)PopupIncident.CONFIRM, 12, null, s);
+            _popupController.callIncidentFuncs(PopupIncident.CONFIRM, (int)view.ConfirmPopup.Type.GOOD, null, s);
 
             switch (abc)
             {

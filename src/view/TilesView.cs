@@ -105,9 +105,9 @@ namespace view
         {
             if (index == _tiles.Count)
             {
-                var obj = new GameObject("Tile");
-                obj.transform.SetParent(_root, false);
-                _tiles.Add(obj.AddComponent<SpriteRenderer>());
+                var tileObject = new GameObject("Tile");
+                tileObject.transform.SetParent(_root, false);
+                _tiles.Add(tileObject.AddComponent<SpriteRenderer>());
             }
             SpriteRenderer tile = _tiles[index];
             tile.gameObject.SetActive(true);

@@ -114,8 +114,8 @@ namespace view {
                 // Mathf.Repeat wraps x into 0..width, so the layer slides left and jumps back
                 // after each width. For example, with width 12.8 and x 14, Repeat gives 1.2, so
                 // the position is 6.4 - 1.2 = 5.2.
-                float xx = -Mathf.Repeat(x, width);
-                tr.position = new Vector3(width / 2 + xx, tr.position.y, tr.position.z);
+                float offsetX = -Mathf.Repeat(x, width);
+                tr.position = new Vector3(width / 2 + offsetX, tr.position.y, tr.position.z);
             }
         }
     }

@@ -33,7 +33,6 @@ namespace UnityEngine
 		static string _dataPath;
 		public static int targetFrameRate { get; set; } = -1;
 		public static string version { get; set; } = "1.0.0.0";
-		/// <summary>The last address given to OpenURL (nothing is opened).</summary>
 		/// <summary>True once Quit was called.</summary>
 		public static bool quitRequested { get; set; }
 

@@ -4,10 +4,6 @@ using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
-namespace UnityEngine
-{
-}
-
 namespace UnityEngine.UI
 {
 	public class Graphic : UIBehaviour
