@@ -91,7 +91,7 @@ namespace view
 			PortalToGame.Stage pStage = PortalToGame.CurrentStage;
 			if(pStage.chapter.gameType != PortalToGame.Chapter.GameType.Default
 			   && Notice.CurrentNotice != null
-			   && Notice.CurrentNotice.type == 5) {
+			   && Notice.CurrentNotice.type == (int)Notice.NoticeType.EVENT_STAGE) {
 				//event stage
 				int grade = _stage.Game.Goal.getGrade();
 				if(grade <= 2) {
@@ -372,7 +372,7 @@ namespace view
 			PortalToGame.Stage pStage = PortalToGame.CurrentStage;
 			if(pStage.chapter.gameType != PortalToGame.Chapter.GameType.Default
 			   && Notice.CurrentNotice != null
-			   && Notice.CurrentNotice.type == 5) {
+			   && Notice.CurrentNotice.type == (int)Notice.NoticeType.EVENT_STAGE) {
 				long timestamp = Notice.CurrentNotice.timestamp;
 				PlayerData.setNoticeValue(timestamp, "isConfirmed", 1);
 				Networks.Instance().confirmNotice(timestamp);

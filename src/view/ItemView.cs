@@ -111,11 +111,11 @@ namespace view
             Transform child1                = _obj.transform.GetChild(1);
             child1.gameObject.GetComponent<Renderer>().enabled = false;
             Animator anim = _obj.GetComponent<Animator>();
-            string n = "finish";
+            string stateName = "finish";
             if (arg == 1) {
-                n = "finishTarget";
+                stateName = "finishTarget";
             } 
-            anim.Play(n);
+            anim.Play(stateName);
         }
 
         private bool isAnimatedItem() {

@@ -301,7 +301,7 @@ namespace view
             }
 
             int maxLength = 30;
-            int length = (int)((float)hp/(float)hpmax * (float)maxLength);
+            int length = (int)((float)hp/hpmax * maxLength);
 
             _hpGreen.localScale = new Vector3(length, 1, 1);
             _hpRed.localScale = new Vector3(maxLength - length, 1, 1);

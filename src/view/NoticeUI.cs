@@ -90,7 +90,7 @@ namespace view
 
             if (!_detail.isShown) {
                 openDrawer();
-                if ( _detail.type == 5) {
+                if ( _detail.type == (int)logic.Notice.NoticeType.EVENT_STAGE) {
                     if ( _detail.confCount >= _detail.limit )
                         PlayerData.setNoticeValue(_detail.timestamp, "isShown", 1);
                 } else {
@@ -128,8 +128,7 @@ namespace view
             RectTransform line = Notice.transform.Find("Line").GetComponent<RectTransform>();
 
             string confirmBtnText = "";
-            logic.Notice.NoticeType nt = (logic.Notice.NoticeType)_detail.type;
-            switch (nt) {
+            switch ((logic.Notice.NoticeType)_detail.type) {
                 case logic.Notice.NoticeType.REWARD_DIA:
                     line.anchoredPosition = new Vector2(line.anchoredPosition.x, 116f);
                     confirmDia = true;
@@ -204,10 +203,10 @@ namespace view
 
             int lines = Mathf.Clamp(_detail.text.Split(new[] { '\n' }).Length, 1, 12);
             float defaultHeight = 182f;
-            if (_detail.type == 5) defaultHeight = 370f;
+            if (_detail.type == (int)logic.Notice.NoticeType.EVENT_STAGE) defaultHeight = 370f;
             float height = defaultHeight + (21f * 2) * (lines - 1);
-            var size = Notice.GetComponent<RectTransform>();
-            size.sizeDelta = new Vector2(size.sizeDelta.x, height);
+            var rect = Notice.GetComponent<RectTransform>();
+            rect.sizeDelta = new Vector2(rect.sizeDelta.x, height);
         }
 
         private void setupBtn() {
@@ -221,7 +220,7 @@ namespace view
             }
 
             bool canConfirm = !_detail.isConfirmed;
-            if ( _detail.type == 5 && _detail.confCount >= _detail.limit) {
+            if ( _detail.type == (int)logic.Notice.NoticeType.EVENT_STAGE && _detail.confCount >= _detail.limit) {
                 canConfirm = false;
             }
             btn.interactable = true;

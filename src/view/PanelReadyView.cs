@@ -34,14 +34,14 @@ public class PanelReadyView : EquipmentView {
     {
         // A body that is not a PanelReady returns early, leaving whatever icon the shared signpost
         // showed before.
-        logic.PanelReady peq = _body as logic.PanelReady;
-        if (peq == null)
+        logic.PanelReady panel = _body as logic.PanelReady;
+        if (panel == null)
         {
             return;
         }
 
-        string type = peq.TargetType;
-        string name = peq.TargetName;
+        string type = panel.TargetType;
+        string name = panel.TargetName;
 
         Sprite targetIconSprite = ViewHelper.getEntityIcon(type, name, true);
         _targetSprite.sprite = targetIconSprite;
@@ -51,7 +51,7 @@ public class PanelReadyView : EquipmentView {
         if (_panelReady != null) {
             return;
         }
-        _panelReady = (GameObject)GameObject.Instantiate(PrefabsHolder.GetPrefabs()["Signpost"]);
+        _panelReady = GameObject.Instantiate(PrefabsHolder.GetPrefabs()["Signpost"]);
 
         // Cached so setup can swap the icon without searching the hierarchy on each reset.
         _targetSprite = _panelReady.transform.Find("Back/Target").GetComponent<SpriteRenderer>();

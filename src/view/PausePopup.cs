@@ -24,39 +24,39 @@ override protected bool setup(int arg) {
 }
 
 void setupLeftHand() {
-	GameObject obj;
+	GameObject btn;
 
 	bool isLeftHand = (PlayerData.getOptionLeftHand() != 0);
 
-	obj = misc.ViewHelper.setupButton(_inside + "/Left/On", leftOff);
-	obj.SetActive(isLeftHand);
-	obj = misc.ViewHelper.setupButton(_inside + "/Left/Off", leftOn);
-	obj.SetActive(!isLeftHand);
+	btn = misc.ViewHelper.setupButton(_inside + "/Left/On", leftOff);
+	btn.SetActive(isLeftHand);
+	btn = misc.ViewHelper.setupButton(_inside + "/Left/Off", leftOn);
+	btn.SetActive(!isLeftHand);
 
 	UnityEngine.UI.Text text = GameObject.Find(_inside + "/Left/Text").GetComponent<UnityEngine.UI.Text>();
 	text.text = (isLeftHand ? Text.leftHandMode : Text.rightHandMode);
 }
 
 void setupSound() {
-	GameObject obj;
+	GameObject btn;
 
 	bool isSoundOn = (PlayerData.getOptionSound() == 1);
 
-	obj = misc.ViewHelper.setupButton(_inside + "/Sound/On", soundOff);
-	obj.SetActive(isSoundOn);
-	obj = misc.ViewHelper.setupButton(_inside + "/Sound/Off", soundOn);
-	obj.SetActive(!isSoundOn);
+	btn = misc.ViewHelper.setupButton(_inside + "/Sound/On", soundOff);
+	btn.SetActive(isSoundOn);
+	btn = misc.ViewHelper.setupButton(_inside + "/Sound/Off", soundOn);
+	btn.SetActive(!isSoundOn);
 }
 
 void setupMusic() {
-	GameObject obj;
+	GameObject btn;
 
 	bool isMusicOn = (PlayerData.getOptionMusic() == 1);
 
-	obj = misc.ViewHelper.setupButton(_inside + "/Music/On", musicOff);
-	obj.SetActive(isMusicOn);
-	obj = misc.ViewHelper.setupButton(_inside + "/Music/Off", musicOn);
-	obj.SetActive(!isMusicOn);
+	btn = misc.ViewHelper.setupButton(_inside + "/Music/On", musicOff);
+	btn.SetActive(isMusicOn);
+	btn = misc.ViewHelper.setupButton(_inside + "/Music/Off", musicOn);
+	btn.SetActive(!isMusicOn);
 }
 
 void playClickSound() {

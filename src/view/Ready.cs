@@ -173,12 +173,10 @@ void setup(bool forceRestartScreen = false) {
 	var heartCount = Start.transform.Find("HeartCountText").GetComponent<UnityEngine.UI.Text>();
 	var goText = Start.transform.Find("Go/Text").GetComponent<UnityEngine.UI.Text>();
 	heartCount.text = isInfiniteHeart ? "" : string.Format(Text.remainedHeart, remainedHeartCount);
-	string goLabel = Text.go;
-	goText.text = goLabel;
-	UnityEngine.UI.Text number = heartCount;
+	goText.text = Text.go;
 	Color color = _needRefill ? Color.gray : Color.white;
 	goText.color = color;
-	number.color = color;
+	heartCount.color = color;
 	goButton.interactable = !_needRefill;
 
 	UnityEngine.UI.Text prevDistanceText = StageInfo.transform.Find("PrevDist").GetComponent<UnityEngine.UI.Text>();
@@ -190,7 +188,7 @@ void setup(bool forceRestartScreen = false) {
 		                                           currentStage.id,
 		                                           "PrevDist");
 	}
-	float percentage = Mathf.FloorToInt( 100f * prevDist / (float)Game.maxDistValue );
+	float percentage = Mathf.FloorToInt( 100f * prevDist / Game.maxDistValue );
 	prevDistanceText.text = percentage.ToString() + "%";
 
 	var stageInfoDesc = StageInfo.transform.Find("Desc").GetComponent<UnityEngine.UI.Text>();
@@ -296,7 +294,7 @@ void setupEventStage() {
 	PortalToGame.Stage currentStage = PortalToGame.CurrentStage;
 	if (currentStage.chapter.gameType == PortalToGame.Chapter.GameType.Normal ||
 	    Notice.CurrentNotice == null ||
-	    Notice.CurrentNotice.type != 5) {
+	    Notice.CurrentNotice.type != (int)Notice.NoticeType.EVENT_STAGE) {
 		// 아직 볼필요 없음.
 		return;
 	}
@@ -317,7 +315,7 @@ void updateEventStage() {
 	PortalToGame.Stage currentStage = PortalToGame.CurrentStage;
 	if (currentStage.chapter.gameType == PortalToGame.Chapter.GameType.Normal ||
 	    Notice.CurrentNotice == null ||
-	    Notice.CurrentNotice.type != 5) {
+	    Notice.CurrentNotice.type != (int)Notice.NoticeType.EVENT_STAGE) {
 		// 아직 볼필요 없음.
 		return;
 	}
@@ -460,28 +458,27 @@ void setupRecordBtn() {
 	StageInfoRecordOff.SetActive(isRecordOff);
 }
 
-void onRecordOnOff(bool value) {
+void onRecordOnOff(bool isRecordOn) {
 	SoundManager.Instance().play(SoundManager.Instance().soundClick);
 
-	bool isRecorOn = value ;
-	PlayerData.setOptionRecord(isRecorOn ? 1 : 0);
-	AnalyticsManager.newDesignEventOptionRecord(value);
+	PlayerData.setOptionRecord(isRecordOn ? 1 : 0);
+	AnalyticsManager.newDesignEventOptionRecord(isRecordOn);
 	setupRecordBtn();
 }
 
 void showOtherHeroReadyChat() {
 	PortalToGame.Stage currentStage = PortalToGame.CurrentStage;
-	OtherHero ret = _stage.OtherHeroManager.getHero(currentStage.type);
-	if (ret != null) {
-		ret.showReadyChat();
+	OtherHero otherHero = _stage.OtherHeroManager.getHero(currentStage.type);
+	if (otherHero != null) {
+		otherHero.showReadyChat();
 	}
 }
 
 void offOtherHeroReadyChat() {
 	PortalToGame.Stage currentStage = PortalToGame.CurrentStage;
-	OtherHero ret = _stage.OtherHeroManager.getHero(currentStage.type);
-	if (ret != null) {
-		ret.offChat();
+	OtherHero otherHero = _stage.OtherHeroManager.getHero(currentStage.type);
+	if (otherHero != null) {
+		otherHero.offChat();
 	}
 }
 

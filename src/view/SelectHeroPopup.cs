@@ -20,7 +20,7 @@ namespace view
 		{
 			public Text text;
 			public Button btn;
-			public Button btn2;
+			public Button textBackBtn;
 		}
 		Hero[] _heroes;
 		bool _selected;
@@ -75,7 +75,7 @@ namespace view
 		{
 			_heroes [heroType].text = GameObject.Find (_inside + path + "/Text").GetComponent<Text> ();
 			_heroes [heroType].btn = GameObject.Find (_inside + path).GetComponent<Button> ();
-			_heroes [heroType].btn2 = GameObject.Find (_inside + path + "/TextBack").GetComponent<Button> ();
+			_heroes [heroType].textBackBtn = GameObject.Find (_inside + path + "/TextBack").GetComponent<Button> ();
 		}
 
 		void setAsk (int heroType)
@@ -85,8 +85,8 @@ namespace view
 				ask (heroType);
 			});
 
-			_heroes [heroType].btn2.onClick.RemoveAllListeners ();
-			_heroes [heroType].btn2.onClick.AddListener (delegate() {
+			_heroes [heroType].textBackBtn.onClick.RemoveAllListeners ();
+			_heroes [heroType].textBackBtn.onClick.AddListener (delegate() {
 				ask (heroType);
 			});
 
@@ -102,8 +102,8 @@ namespace view
 				askConfirm (heroType);
 			});
 
-			_heroes [heroType].btn2.onClick.RemoveAllListeners ();
-			_heroes [heroType].btn2.onClick.AddListener (delegate() {
+			_heroes [heroType].textBackBtn.onClick.RemoveAllListeners ();
+			_heroes [heroType].textBackBtn.onClick.AddListener (delegate() {
 				askConfirm (heroType);
 			});
 
@@ -135,9 +135,7 @@ namespace view
 		{
 			SoundManager.Instance ().play (SoundManager.Instance ().soundClick);
 			SoundManager.Instance ().play (SoundManager.Instance ().soundUIReady);
-			int num = heroType + 2;
-
-			_platform.PopupController.callIncidentFuncs (Platform.PopupIncident.YESNO, num, delegate() {
+			_platform.PopupController.callIncidentFuncs (Platform.PopupIncident.YESNO, heroType + 2, delegate() {
 				pick (heroType);
 			}, null);
 		}
@@ -174,8 +172,8 @@ namespace view
 			_anim.SetTrigger ("changed");
 			_selected = true;
 
-			PortalToGame.Stage sr = _selectStage.PortalToGame.getChapter (0).stages [0];
-			if (sr.dist == Game.maxDistValue) {
+			PortalToGame.Stage firstStage = _selectStage.PortalToGame.getChapter (0).stages [0];
+			if (firstStage.dist == Game.maxDistValue) {
 				SoundManager.Instance ().play (SoundManager.Instance ().soundPortalGateClick);
 				_selectStage.StateController.transit (SelectStage.State.RELOAD);
 			} else {

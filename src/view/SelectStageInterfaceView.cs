@@ -13,8 +13,8 @@ namespace view {
         private OptionBtn _optionBtn;
         private StageChest _stageChest;
         private BoostShop _boostShop;
-        private SelectStagePopup _selectStage;
-        private SelectHeroPopup _selectHero;
+        private SelectStagePopup _selectStagePopup;
+        private SelectHeroPopup _selectHeroPopup;
         private BuyCoinsPopup _buyCoinsPopup;
         private BuyDiamondsPopup _buyDiamondsPopup;
         private YesNoPopup _yesnoPopup;
@@ -27,20 +27,20 @@ namespace view {
         /// The popups also receive the parent view. The button, chest and shop parts need only the
         /// logic object.
         /// </summary>
-        public SelectStageInterfaceView(ViewParent parent, logic.SelectStage ss) : base(parent, ss) {
+        public SelectStageInterfaceView(ViewParent parent, logic.SelectStage selectStage) : base(parent, selectStage) {
             _outOfStageStatus = new OutOfStageStatus();
-            _optionBtn = new OptionBtn(ss);
-            _stageChest = new StageChest(ss);
-            _boostShop = new BoostShop(ss);
-            _selectStage = new SelectStagePopup(parent, ss);
-            _selectHero = new SelectHeroPopup(parent, ss);
-            _buyCoinsPopup = new BuyCoinsPopup(parent, ss);
-            _buyDiamondsPopup = new BuyDiamondsPopup(parent, ss);
-            _yesnoPopup = new YesNoPopup(parent, ss);
-            _confirmPopup = new ConfirmPopup(parent, ss);
-            _optionPopup = new OptionPopup(parent, ss);
-            _versionUpConfirmPopup = new VersionUpConfirmPopup(parent, ss);
-            _lackOfDiamondsConfirmPopup = new LackOfDiamondsConfirmPopup(parent, ss);
+            _optionBtn = new OptionBtn(selectStage);
+            _stageChest = new StageChest(selectStage);
+            _boostShop = new BoostShop(selectStage);
+            _selectStagePopup = new SelectStagePopup(parent, selectStage);
+            _selectHeroPopup = new SelectHeroPopup(parent, selectStage);
+            _buyCoinsPopup = new BuyCoinsPopup(parent, selectStage);
+            _buyDiamondsPopup = new BuyDiamondsPopup(parent, selectStage);
+            _yesnoPopup = new YesNoPopup(parent, selectStage);
+            _confirmPopup = new ConfirmPopup(parent, selectStage);
+            _optionPopup = new OptionPopup(parent, selectStage);
+            _versionUpConfirmPopup = new VersionUpConfirmPopup(parent, selectStage);
+            _lackOfDiamondsConfirmPopup = new LackOfDiamondsConfirmPopup(parent, selectStage);
         }
 
         /// <summary>
@@ -52,8 +52,8 @@ namespace view {
             _optionBtn.releaseGameObjects();
             _stageChest.releaseGameObjects();
             _boostShop.releaseGameObjects();
-            _selectStage.releaseGameObjects();
-            _selectHero.releaseGameObjects();
+            _selectStagePopup.releaseGameObjects();
+            _selectHeroPopup.releaseGameObjects();
             _buyCoinsPopup.releaseGameObjects();
             _buyDiamondsPopup.releaseGameObjects();
             _yesnoPopup.releaseGameObjects();
@@ -68,8 +68,8 @@ namespace view {
         /// the button, chest and shop, get no per-frame update from this view.
         /// </summary>
         public override void viewUpdate(float dt) {
-            _selectStage.viewUpdate(dt);
-            _selectHero.viewUpdate(dt);
+            _selectStagePopup.viewUpdate(dt);
+            _selectHeroPopup.viewUpdate(dt);
             _buyCoinsPopup.viewUpdate(dt);
             _buyDiamondsPopup.viewUpdate(dt);
             _yesnoPopup.viewUpdate(dt);

@@ -132,7 +132,6 @@ namespace view
             float height = scrollRT.sizeDelta.y;
 
             int thisChapter = _selectStage.PortalToGame.getCurrentChapterIndex();
-            int stageCountPerPage = 4;
             
             // RemoveAllChild
 			RectTransform content = GameObject.Find(_inside + "/SelectChapter/Back/Scroll/Viewport/Content").GetComponent<RectTransform>();
@@ -341,41 +340,41 @@ namespace view
             
             string id = PlatformManager.getID();
             if ( id != null ) PlayerData.setGoogleID( id );
-            PlatformManager.getServerAuthCode( on );
+            PlatformManager.getServerAuthCode( onServerAuthCode );
         }
 
-        void on(GooglePlayGames.BasicApi.CommonStatusCodes status, string code) {
+        void onServerAuthCode(GooglePlayGames.BasicApi.CommonStatusCodes status, string code) {
         }
 
         void setupBG(Transform BG, PortalToGame.Chapter chapter) {
             for ( int i=0; i<6; ++i ){
-                Image obj = BG.Find((i + 1).ToString()).GetComponent<Image>();
+                Image layer = BG.Find((i + 1).ToString()).GetComponent<Image>();
                 if ( i >= chapter.BGs.Count ) {
-                    obj.enabled = false;
+                    layer.enabled = false;
                     continue;
                 }
                 else {
-                    obj.enabled = true;
+                    layer.enabled = true;
                 }
 
                 int reverseIndex = chapter.BGs.Count - i - 1;
-                obj.sprite = SpritesHolder.GetSprites()[ "backgrounddata/" + chapter.BGs[ reverseIndex ] ];
+                layer.sprite = SpritesHolder.GetSprites()[ "backgrounddata/" + chapter.BGs[ reverseIndex ] ];
             }
         }
 
         void setupSpriteBG(Transform BG, PortalToGame.Chapter chapter) {
             for ( int i=0; i<6; ++i ){
-                SpriteRenderer obj = BG.Find((i + 1).ToString()).GetComponent<SpriteRenderer>();
+                SpriteRenderer layer = BG.Find((i + 1).ToString()).GetComponent<SpriteRenderer>();
                 if ( i >= chapter.BGs.Count ) {
-                    obj.enabled = false;
+                    layer.enabled = false;
                     continue;
                 }
                 else {
-                    obj.enabled = true;
+                    layer.enabled = true;
                 }
 
                 int reverseIndex = chapter.BGs.Count - i - 1;
-                obj.sprite = SpritesHolder.GetSprites()[ "backgrounddata/" + chapter.BGs[ reverseIndex ] ];
+                layer.sprite = SpritesHolder.GetSprites()[ "backgrounddata/" + chapter.BGs[ reverseIndex ] ];
             }
         }
 
@@ -569,8 +568,7 @@ namespace view
 			dist.enabled = false;
 			
 			if (stage.dist == Game.maxDistValue && stage.isUnlocked) {
-				int grade = stage.bestGrade;
-				switch (grade) {
+				switch (stage.bestGrade) {
 				case 1:
 					star1.enabled = true;
 					break;
@@ -660,11 +658,11 @@ namespace view
             lockImage2.color = color;
             lockBar2.enabled = sufficientStars;
 
-            bool on = true;
-            if ( currentChapterCleared && sufficientStars ) on = false;
+            bool isLocked = true;
+            if ( currentChapterCleared && sufficientStars ) isLocked = false;
 
             Transform locked = goToChapterRT.Find("Locked");
-            locked.gameObject.SetActive(on);
+            locked.gameObject.SetActive(isLocked);
             
             return goToChapterRT;
         }
@@ -808,16 +806,14 @@ namespace view
             GameObject ctrlObject = GameObject.Find( _inside + "/Bottom/Currency/Coin/Coins" );
             if ( ctrlObject == null) return;
             Text ctrl = ctrlObject.GetComponent<Text>();
-            string text = coins.ToString("N0");
-            ctrl.text = text;
+            ctrl.text = coins.ToString("N0");
         }
         void setDiamonds(int diamonds)
         {
             GameObject ctrlObject = GameObject.Find( _inside + "/Bottom/Currency/Diamond/Diamonds" );
             if ( ctrlObject == null) return;
             Text ctrl = ctrlObject.GetComponent<Text>();
-            string text = diamonds.ToString("N0");
-            ctrl.text = text;
+            ctrl.text = diamonds.ToString("N0");
         }
     }
 }

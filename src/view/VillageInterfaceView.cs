@@ -12,8 +12,8 @@ namespace view {
         private OptionBtn _optionBtn;
         private UpDownBtns _upDownBtns;
         private StageChest _stageChest;
-        private SelectStagePopup _selectStage;
-        private SelectHeroPopup _selectHero;
+        private SelectStagePopup _selectStagePopup;
+        private SelectHeroPopup _selectHeroPopup;
         private BuyCoinsPopup _buyCoinsPopup;
         private BuyDiamondsPopup _buyDiamondsPopup;
         private YesNoPopup _yesnoPopup;
@@ -29,8 +29,8 @@ namespace view {
             _optionBtn = new OptionBtn(_village);
             _upDownBtns = new UpDownBtns(_village);
             _stageChest = new StageChest(_village);
-            _selectStage = new SelectStagePopup(parent, _village);
-            _selectHero = new SelectHeroPopup(parent, _village);
+            _selectStagePopup = new SelectStagePopup(parent, _village);
+            _selectHeroPopup = new SelectHeroPopup(parent, _village);
             _buyCoinsPopup = new BuyCoinsPopup(parent, _village);
             _buyDiamondsPopup = new BuyDiamondsPopup(parent, _village);
             _yesnoPopup = new YesNoPopup(parent, _village);
@@ -46,8 +46,8 @@ namespace view {
             _optionBtn.releaseGameObjects();
             _upDownBtns.releaseGameObjects();
             _stageChest.releaseGameObjects();
-            _selectStage.releaseGameObjects();
-            _selectHero.releaseGameObjects();
+            _selectStagePopup.releaseGameObjects();
+            _selectHeroPopup.releaseGameObjects();
             _buyCoinsPopup.releaseGameObjects();
             _buyDiamondsPopup.releaseGameObjects();
             _yesnoPopup.releaseGameObjects();
@@ -61,8 +61,8 @@ namespace view {
         public override void viewUpdate(float dt) {
             _upDownBtns.viewUpdate(dt);
             _stageChest.viewUpdate(dt);
-            _selectStage.viewUpdate(dt);
-            _selectHero.viewUpdate(dt);
+            _selectStagePopup.viewUpdate(dt);
+            _selectHeroPopup.viewUpdate(dt);
             _buyCoinsPopup.viewUpdate(dt);
             _buyDiamondsPopup.viewUpdate(dt);
             _yesnoPopup.viewUpdate(dt);
