@@ -11,10 +11,10 @@ using UnityEngine;
 namespace logic {
 public class EntityManager {
 
-	const int	kindObstacle		   = 2;
-	const int	kindItem			   = 3;
-	const int	kindMonster			   = 4;
-	const int	kindEquipment		   = 5;
+	public const int	kindObstacle		   = 2;
+	public const int	kindItem			   = 3;
+	public const int	kindMonster			   = 4;
+	public const int	kindEquipment		   = 5;
 
 	class Placed {
 		public int		kind;

@@ -65,7 +65,7 @@ namespace misc
             // Packs the channels as ARGB with alpha in the top byte, so (r 0x12, g 0x34, b 0x56, a
             // 0xFF) becomes 0xFF123456. The shifts run on int, and the cast keeps the bit pattern
             // even when alpha sets the sign bit.
-            return (uint) ((((color.a << 0x18) | (color.r << 0x10)) | (color.g << 8)) | color.b);
+            return (uint) ((((color.a << 24) | (color.r << 16)) | (color.g << 8)) | color.b);
         }
 
         /// <summary>
@@ -74,18 +74,16 @@ namespace misc
         /// </summary>
         public static string GetTimerTime(int mstime)
         {
-            int num = mstime;
-            int num2 = mstime / 100;
-            int num3 = num2 / 60;
-            string str = string.Format("{0:D1}:{1:D2}:{2:D2}", num3 % 60, num2 % 60, num % 100);
-            return str;
+            int totalSeconds = mstime / 100;
+            int totalMinutes = totalSeconds / 60;
+            return string.Format("{0:D1}:{1:D2}:{2:D2}", totalMinutes % 60, totalSeconds % 60, mstime % 100);
         }
 
         public static long GetUtcMSec()
         {
             // DateTime ticks are 100 ns, so dividing by 10,000 gives milliseconds since year 1
             // rather than since the Unix epoch.
-            return (DateTime.UtcNow.Ticks / 0x2710L);
+            return (DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond);
         }
 
         public static long GetUtcSec()
@@ -111,22 +109,22 @@ namespace misc
 
         public static string GetHeroName(logic.BaseHero.HeroType type)
         {
-            string str;
+            string name;
             switch (type)
             {
                 case logic.BaseHero.HeroType.SG:
                 {
-                    str = "SG";
+                    name = "SG";
                     break;
                 }
                 case logic.BaseHero.HeroType.TK:
                 {
-                    str = "TK";
+                    name = "TK";
                     break;
                 }
                 case logic.BaseHero.HeroType.PH:
                 {
-                    str = "PH";
+                    name = "PH";
                     break;
                 }
                 case logic.BaseHero.HeroType.DT:
@@ -134,11 +132,11 @@ namespace misc
                 // to "DT".
                 default:
                 {
-                    str = "DT";
+                    name = "DT";
                     break;
                 }
             }
-            return str;
+            return name;
         }
     }
 }

@@ -35,8 +35,8 @@ namespace misc
             _cos = new float[_count];
             for (int i = 0; i < _count; i++)
             {
-                _sin[i] = Mathf.Sin(logic.Common.fixedDeltaTime * ((float) i));
-                _cos[i] = Mathf.Cos(logic.Common.fixedDeltaTime * ((float) i));
+                _sin[i] = Mathf.Sin(logic.Common.fixedDeltaTime * i);
+                _cos[i] = Mathf.Cos(logic.Common.fixedDeltaTime * i);
             }
         }
 

@@ -17,33 +17,33 @@ namespace misc
         public static Sprite getEntityIcon(string type, string name, bool flatCoin)
         {
             Sprite sprite = null;
-            string str = string.Empty;
+            string path = string.Empty;
             if (type == "monster")
             {
-                str = "stagedata/entities/" + name;
-                sprite = SpritesPool.loadSprite(str);
+                path = "stagedata/entities/" + name;
+                sprite = SpritesPool.loadSprite(path);
                 if (sprite == null)
                 {
                     // Monster sprites fall back to the same path with an "Icon" suffix; item
                     // sprites below fall back to a "_0" suffix.
-                    sprite = SpritesPool.loadSprite(str + "Icon");
+                    sprite = SpritesPool.loadSprite(path + "Icon");
                 }
                 return sprite;
             }
             if (type == "item")
             {
-                str = "stagedata/items/" + name;
-                sprite = SpritesPool.loadSprite(str);
+                path = "stagedata/items/" + name;
+                sprite = SpritesPool.loadSprite(path);
                 if (sprite == null)
                 {
-                    sprite = SpritesPool.loadSprite(str + "_0");
+                    sprite = SpritesPool.loadSprite(path + "_0");
                 }
                 return sprite;
             }
             if (type == "coin")
             {
-                str = !flatCoin ? "interfacedata/coinicon" : "interfacedata/coinicon_flat";
-                sprite = SpritesPool.loadSprite(str);
+                path = !flatCoin ? "interfacedata/coinicon" : "interfacedata/coinicon_flat";
+                sprite = SpritesPool.loadSprite(path);
                 return sprite;
             }
             if (type == "time")
@@ -57,23 +57,23 @@ namespace misc
         {
             // GameObject.Find only sees active objects, so an inactive or missing button returns
             // null and gets no listener.
-            GameObject a = GameObject.Find(name);
-            if (a == null)
+            GameObject buttonObject = GameObject.Find(name);
+            if (buttonObject == null)
             {
                 return null;
             }
-            setupButton(a, call);
-            return a;
+            setupButton(buttonObject, call);
+            return buttonObject;
         }
 
         public static void setupButton(GameObject obj, UnityAction call)
         {
-            Button component = obj.GetComponent<Button>();
+            Button button = obj.GetComponent<Button>();
             // Clearing first means a repeated setup replaces the handler instead of stacking a
             // second one. Listeners set in the Inspector are not removed by RemoveAllListeners,
             // and the object must carry a Button.
-            component.onClick.RemoveAllListeners();
-            component.onClick.AddListener(call);
+            button.onClick.RemoveAllListeners();
+            button.onClick.AddListener(call);
         }
 
         /// <summary>
@@ -100,8 +100,8 @@ namespace misc
                 // Mathf.Repeat wraps the offset into [0, width), so the layer's x runs from
                 // width/2 down towards -width/2 and then jumps back. For example, width 20 and x
                 // 25 give 10 - 5 = 5, and a positive speedX scrolls left.
-                float num = -Mathf.Repeat(this.x, this.width);
-                this.tr.position = new Vector3((this.width / 2f) + num, this.tr.position.y, this.tr.position.z);
+                float offset = -Mathf.Repeat(this.x, this.width);
+                this.tr.position = new Vector3((this.width / 2f) + offset, this.tr.position.y, this.tr.position.z);
             }
         }
     }

@@ -298,8 +298,8 @@ namespace phys
 
         public void addTransform(GroupId gid, BodyId id, Transform t)
         {
-            var state = getTransformById(gid, id);
-            state.addPositionFrom(t);
+            var transform = getTransformById(gid, id);
+            transform.addPositionFrom(t);
         }
 
         private void clearGroupStates()
@@ -315,8 +315,8 @@ namespace phys
                 var iter = dic.GetEnumerator();
                 while (iter.MoveNext())
                 {
-                    var body = iter.Current.Value;
-                    _bodyStatePool.releaseObject(body);
+                    var state = iter.Current.Value;
+                    _bodyStatePool.releaseObject(state);
                 }
                 dic.Clear();
             }
@@ -368,7 +368,7 @@ namespace phys
                 return;
             }
 
-            var tmp = _oldState;
+            var reusedState = _oldState;
             _oldState = _previousState;
             _previousState = _currentState;
 
@@ -386,7 +386,7 @@ namespace phys
                 }
             }
 
-            _currentState = tmp;
+            _currentState = reusedState;
             _currentState.update(seq, _groups);
         }
 

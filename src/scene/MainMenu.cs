@@ -14,8 +14,8 @@ namespace scene
 
         public MainMenu()
         {
-            GameObject obj = GameObject.Find("Scenes/MainMenu");
-            obj.transform.localPosition = UI.sceneLocalPosition;
+            GameObject menuObject = GameObject.Find("Scenes/MainMenu");
+            menuObject.transform.localPosition = UI.sceneLocalPosition;
 
             GameObject startBtn = GameObject.Find("Scenes/MainMenu/StartBtn");
             var button = startBtn.GetComponent<Button>();
@@ -31,8 +31,8 @@ namespace scene
 
         public void releaseGameObjects()
         {
-            GameObject obj = GameObject.Find("Scenes/MainMenu");
-            obj.transform.localPosition = new Vector3(15, -20, 1);
+            GameObject menuObject = GameObject.Find("Scenes/MainMenu");
+            menuObject.transform.localPosition = new Vector3(15, -20, 1);
 
             clearLevels();
         }
@@ -82,7 +82,7 @@ namespace scene
             var canvasRect = content.GetComponent<RectTransform>();
             var levelJsons = Resources.LoadAll(STAGEFOLDER);
             float w = canvasRect.sizeDelta.x;
-            float wOffset = -0.8f;
+            float yOffset = -0.8f;
             float btnMargin = 0.3f;
             float btnHeight = 1.0f;
             canvasRect.sizeDelta = new Vector2(w, levelJsons.Length * (btnHeight + btnMargin) + btnMargin);
@@ -103,7 +103,7 @@ namespace scene
                 }
                 btnRect.SetParent(content.transform);
                 btn.name = "Btn" + i;
-                btnRect.anchoredPosition3D = new Vector3(0, wOffset - i * (btnHeight + btnMargin), 0);
+                btnRect.anchoredPosition3D = new Vector3(0, yOffset - i * (btnHeight + btnMargin), 0);
 
                 if (!setButton(btn, levelJson))
                 {
@@ -144,14 +144,14 @@ namespace scene
                 rewardImages[i].color = (giftNum > i) ? new Color(1, 1, 1, 0.7f) : new Color(0.5f, 0.5f, 0.5f, 0.3f);
             }
 
-            var jd = logic.level.LevelSerializer.loadJsonFile(levelJson);
-            if (jd == null)
+            var root = logic.level.LevelSerializer.loadJsonFile(levelJson);
+            if (root == null)
             {
                 return false;
             }
 
             var config = new logic.level.StageConfig();
-            if (!logic.level.LevelSerializer.readLevelConfig(jd, config, false))
+            if (!logic.level.LevelSerializer.readLevelConfig(root, config, false))
             {
                 return false;
             }

@@ -54,7 +54,7 @@ namespace view
                 return;
             }
 
-            if ((long)(uint)_stage.Hero.CurrentUnitPos > _stage.Game.StageLength - 20)
+            if ((uint)_stage.Hero.CurrentUnitPos > _stage.Game.StageLength - 20)
             {
                 _bgm.off(1f);
                 return;

@@ -67,12 +67,12 @@ namespace view
 
             foreach (Transform child in parentObj.transform)
             {
-                GameObject obj = child.gameObject;
+                GameObject layerObject = child.gameObject;
 
                 var l = new Layer();
                 l.leftRenderer = child.Find("left").GetComponent<SpriteRenderer>();
                 l.rightRenderer = child.Find("right").GetComponent<SpriteRenderer>();
-                var trans = obj.GetComponent<Transform>();
+                var trans = layerObject.GetComponent<Transform>();
                 l.transform = trans;
                 l.initialPos = trans.position;
                 l.distance = 1;
@@ -197,17 +197,17 @@ namespace view
                 }
             }
 
-            var back2 = new PosSpritesDist();
-            back2.pos = (uint)pos;
+            var newPosSpritesDist = new PosSpritesDist();
+            newPosSpritesDist.pos = (uint)pos;
 
             foreach (var l in layers)
             {
                 var sd = new SpritesDist();
                 sd.dist = l.distance;
                 sd.sprite = SpritesHolder.GetSprites()["backgrounddata/" + l.spriteName];
-                back2.spritesDists.Add(sd);
+                newPosSpritesDist.spritesDists.Add(sd);
             }
-            _posSpritesDists.Add(back2);
+            _posSpritesDists.Add(newPosSpritesDist);
         }
 
         private void setLayerSprite(Layer l, Sprite sprite)

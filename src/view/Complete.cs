@@ -152,19 +152,19 @@ namespace view
 		{
 			PortalToGame.Stage pStage = PortalToGame.CurrentStage;
 			
-			Text title0 = GameObject.Find ("/Game/Complete/StageTitle/World").GetComponent<Text> ();
-			Text title1 = GameObject.Find ("/Game/Complete/StageTitle/Stage").GetComponent<Text> ();
-			Text title2 = GameObject.Find ("/Game/Complete/StageTitle/EventTitle").GetComponent<Text> ();
+			Text worldTitle = GameObject.Find ("/Game/Complete/StageTitle/World").GetComponent<Text> ();
+			Text stageTitle = GameObject.Find ("/Game/Complete/StageTitle/Stage").GetComponent<Text> ();
+			Text eventTitle = GameObject.Find ("/Game/Complete/StageTitle/EventTitle").GetComponent<Text> ();
 			
 			if(pStage.chapter.gameType == PortalToGame.Chapter.GameType.Event) {
 				//Event stage
-				title0.text = string.Empty;
-				title1.text = string.Empty;
-				title2.text = pStage.title;
+				worldTitle.text = string.Empty;
+				stageTitle.text = string.Empty;
+				eventTitle.text = pStage.title;
 			}else{
-				title0.text = pStage.chapter.title;
-				title1.text = pStage.title;
-				title2.text = string.Empty;
+				worldTitle.text = pStage.chapter.title;
+				stageTitle.text = pStage.title;
+				eventTitle.text = string.Empty;
 			}
 		}
 
@@ -212,9 +212,9 @@ namespace view
 			int nextGrade = grade + 1;
 			bubble.enabled = true;
 			if (pStage.type == "time") {
-				int elspsed = _stage.Game.getElapsedMS();
+				int elapsed = _stage.Game.getElapsedMS();
 				int timeLimit = _stage.Game.timeLimitMS - goal.conditions [grade].count;
-				int remain = elspsed - timeLimit;
+				int remain = elapsed - timeLimit;
 				goals [0].text = string.Format (logic.Text.completeLackTimeDesc, nextGrade, remain/100, remain%100);
 			} else {
 				int remainCount = goal.conditions[grade].count - logicCount;

@@ -85,19 +85,19 @@ namespace view
                 int type = pair.Key;
                 HashSet<string> objectNames = pair.Value;
                 switch (type) {
-                    case 3: {
+                    case EntityManager.kindItem: {
                         foreach (string name in objectNames) {
                             _preloadedBodyList.Add(Item.Create(_platform, 0, Floor.F1, 0, name));
                         }
                         break;
                     }
-                    case 4: {
+                    case EntityManager.kindMonster: {
                         foreach (string name in objectNames) {
                             _preloadedBodyList.Add(Monster.Create(_platform, 0, Floor.F1, name));
                         }
                         break;
                     }
-                    case 2: {
+                    case EntityManager.kindObstacle: {
                         foreach (string name in objectNames) {
                             _preloadedBodyList.Add(Obstacle.Create(_platform, 0, Floor.F1, name));
                         }

@@ -106,13 +106,13 @@ namespace logic.level {
                 }
 
                 LitJson.JsonData root = null;
-                UnityEngine.AssetBundle ok = null;
+                UnityEngine.AssetBundle moduleBundle = null;
                 if (moduleFile.StartsWith("./")) {
                     moduleFile = stageFolder + moduleFile.Remove(0, 2);
-                    ok = bundle;
+                    moduleBundle = bundle;
                 }
 
-                if (ok != null) {
+                if (moduleBundle != null) {
                     root = loadJsonFile(bundle.LoadAsset<UnityEngine.TextAsset>(moduleFile + ".json"));
                 } else {
                     root = loadJsonFile(moduleFile);
@@ -120,7 +120,7 @@ namespace logic.level {
 
                 if (root == null) return false;
                 var module = new Module();
-                if (!readModuleConfig(root, config.laneUnits, config.laneTypes, config.wallUnits, module.config, moduleFile, ok)) return false;
+                if (!readModuleConfig(root, config.laneUnits, config.laneTypes, config.wallUnits, module.config, moduleFile, moduleBundle)) return false;
                 module.config.laneUnitBase = config.laneUnitBase;
                 readAdditionalSnippets(root, module.snippets);
                 readSnippets(root, module.snippets);
@@ -172,13 +172,13 @@ namespace logic.level {
             for (int i = 0; i < _modules.Count; i++) {
                 stageLength += _modules[i].config.length;
             }
-            for (var lane = Floor.LANE_1; (int)lane <= stage.LanesCount; lane++) {
+            for (var lane = Floor.LANE_1; lane <= stage.LanesCount; lane++) {
                 var l = stage.getLane(lane);
                 l.clearHoles(stageLength);
             }
             var moduleBegin = (uint_pos)0;
             for (var i = 0; i < _modules.Count; i++) {
-                for (var lane = Floor.LANE_1; (int)lane <= stage.LanesCount; lane++) {
+                for (var lane = Floor.LANE_1; lane <= stage.LanesCount; lane++) {
                     var l = stage.getLane(lane);
                     l.setupLaneTypes(moduleBegin, _modules[i].config.length, _modules[i].config.lanePosTypes);
                 }
@@ -218,23 +218,23 @@ namespace logic.level {
                         var pos = p + moduleBegin;
                         if (pos >= moduleEnd) continue;
                         foreach (var hole in elements.holes) {
-                            if (hole.lane < (int)Floor.LANE_1 || hole.lane > stage.LanesCount) continue;
+                            if (hole.lane < Floor.LANE_1 || hole.lane > stage.LanesCount) continue;
                             stage.getLane((Floor)hole.lane).addHoles(hole, pos, moduleEnd);
                         }
                         foreach (var obstacle in elements.obstacles) {
-                            if (obstacle.lane < (int)Floor.LANE_1 || obstacle.lane > stage.LanesCount) continue;
+                            if (obstacle.lane < Floor.LANE_1 || obstacle.lane > stage.LanesCount) continue;
                             stage.EntityManager.add(obstacle, pos, moduleEnd);
                         }
                         foreach (var item in elements.items) {
-                            if (item.lane < (int)Floor.LANE_1 || item.lane > stage.LanesCount) continue;
+                            if (item.lane < Floor.LANE_1 || item.lane > stage.LanesCount) continue;
                             stage.EntityManager.add(item, pos, moduleEnd);
                         }
                         foreach (var monster in elements.monsters) {
-                            if (monster.lane < (int)Floor.LANE_1 || monster.lane > stage.LanesCount) continue;
+                            if (monster.lane < Floor.LANE_1 || monster.lane > stage.LanesCount) continue;
                             stage.EntityManager.add(monster, pos, moduleEnd);
                         }
                         foreach (var equipment in elements.equipments) {
-                            if (equipment.lane < (int)Floor.LANE_1 || equipment.lane > stage.LanesCount) continue;
+                            if (equipment.lane < Floor.LANE_1 || equipment.lane > stage.LanesCount) continue;
                             stage.EntityManager.add(equipment, pos, moduleEnd);
                         }
                     }
@@ -243,7 +243,7 @@ namespace logic.level {
             }
             
             var viewLength = (uint_pos)1;
-            for (var lane = Floor.LANE_1; (int)lane <= stage.LanesCount; lane++) {
+            for (var lane = Floor.LANE_1; lane <= stage.LanesCount; lane++) {
                 var l = stage.getLane(lane);
                 l.arrangeData(viewLength);
             }
@@ -658,18 +658,18 @@ namespace logic.level {
             for (int i = 0; i < includesData.Count; i++) {
                 var includeFile = (string)includesData[i];
                 if (includeFile == null) continue;
-                var root2 = loadJsonFile(includeFile);
-                if (root2 == null) continue;
-                readSnippets(root2, snippets);
+                var includeRoot = loadJsonFile(includeFile);
+                if (includeRoot == null) continue;
+                readSnippets(includeRoot, snippets);
             }
             return true;
         }
 
         private static bool readSnippets(LitJson.JsonData root, Snippets snippets) {
             if (!root.Keys.Contains("snippets")) return false;
-            var moduleData = root["snippets"];
-            for (int i = 0; i < moduleData.Count; i++) {
-                var snippetData = moduleData[i];
+            var snippetsData = root["snippets"];
+            for (int i = 0; i < snippetsData.Count; i++) {
+                var snippetData = snippetsData[i];
                 var name = (string)snippetData["name"];
                 if (name == string.Empty) {
                     continue;
@@ -718,8 +718,7 @@ namespace logic.level {
 
             var image = (string)imgPlacementData["image"];
             if (image.StartsWith("&")) {
-                var str = image.Remove(0, 1);
-                image = moduleConfig.moduleFile + str;
+                image = moduleConfig.moduleFile + image.Remove(0, 1);
             }
             UnityEngine.Texture2D tex = null;
             if (moduleConfig.assetBundle == null) {
@@ -742,7 +741,7 @@ namespace logic.level {
                         if (typeAndName.type != "item") {
                             var endX = x;
                             if (isHere) {
-                                addElementsToList<Hole>(string.Empty, (int)lane, (int)0, (uint_pos)beginX, (uint_pos)(endX - beginX), elements.holes);
+                                addElementsToList<Hole>(string.Empty, lane, 0, (uint_pos)beginX, (uint_pos)(endX - beginX), elements.holes);
                                 isHere = false;
                             }
                             beginX = x + 1;
@@ -753,7 +752,7 @@ namespace logic.level {
                         isHere = true;
                     }
                 }
-                if (isHere) addElementsToList<Hole>(string.Empty, (int)lane, (int)0, (uint_pos)beginX, (uint_pos)(xMax - beginX), elements.holes);
+                if (isHere) addElementsToList<Hole>(string.Empty, lane, 0, (uint_pos)beginX, (uint_pos)(xMax - beginX), elements.holes);
                 lane++;
             }
 
@@ -762,7 +761,7 @@ namespace logic.level {
                 lane = Floor.LANE_1;
                 for (int y = 1; y < 16; y += 3) {   // 3-floor-height
                     for (int height = 0; height < 3; height++) {
-                        readElementsToListFromColors(Helper.Color32ToUInt(colors[(y + height) * xMax + x]), (int)lane, height, (uint_pos)x, elementColors, levelConfig, moduleConfig, elements);
+                        readElementsToListFromColors(Helper.Color32ToUInt(colors[(y + height) * xMax + x]), lane, height, (uint_pos)x, elementColors, levelConfig, moduleConfig, elements);
                     }
                     lane++;
                 }
@@ -848,7 +847,7 @@ namespace logic.level {
         private static void readEachElements<T>(LitJson.JsonData data, List<T> set) where T : Element, new() {
             for (int i = 0; i < data.Count; i++) {
                 var elementData = data[i];
-                addElementsToList<T>((string)elementData[0], (int)elementData[1], (int)0, (uint_pos)(int)elementData[2], (uint_pos)(int)elementData[3], set);
+                addElementsToList<T>((string)elementData[0], (int)elementData[1], 0, (uint_pos)(int)elementData[2], (uint_pos)(int)elementData[3], set);
             }
         }
 
@@ -858,14 +857,14 @@ namespace logic.level {
                 var holesData = elementsData["holes"];
                 for (int i = 0; i < holesData.Count; i++) {
                     var holeData = holesData[i];
-                    addElementsToList<Hole>(string.Empty, (int)holeData[0], (int)0, (uint_pos)(int)holeData[1], (uint_pos)(int)holeData[2], elements.holes);
+                    addElementsToList<Hole>(string.Empty, (int)holeData[0], 0, (uint_pos)(int)holeData[1], (uint_pos)(int)holeData[2], elements.holes);
                 }
             }
             if ((elementsData as System.Collections.IDictionary).Contains("antiholes")) {
                 var holesData = elementsData["antiholes"];
                 for (int i = 0; i < holesData.Count; i++) {
                     var holeData = holesData[i];
-                    addElementsToList<Hole>("anti", (int)holeData[0], (int)0, (uint_pos)(int)holeData[1], (uint_pos)(int)holeData[2], elements.holes);
+                    addElementsToList<Hole>("anti", (int)holeData[0], 0, (uint_pos)(int)holeData[1], (uint_pos)(int)holeData[2], elements.holes);
                 }
             }
             if ((elementsData as System.Collections.IDictionary).Contains("obstacles")) {
