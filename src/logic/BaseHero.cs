@@ -535,7 +535,7 @@ namespace logic
 			float posY = lane.Transform.position.y + _radius;
 			// long int로 비교
 			long discPosY = (long)(posY * Common.discreteRatio);
-			float discPosYF = (float)discPosY / (float)Common.discreteRatio;
+			float discPosYF = (float)discPosY / Common.discreteRatio;
 			if (Transform.position.y == discPosYF) {
 				return true;
 			}
@@ -609,14 +609,14 @@ namespace logic
 			_gravityForUp = new Vector3(0f, -2f * aboveHeight / (Common.timeToReachLane * Common.timeToReachLane), 0f);
 			_initialVelForUp = new Vector3(
 				0f,
-				(float)System.Math.Pow((double)(-2f * _gravityForUp.y * aboveHeight), 0.5),
+				(float)System.Math.Pow(-2f * _gravityForUp.y * aboveHeight, 0.5),
 				0f
 			);
 
 			_gravityForDown = _gravityForUp;
 			_initialVelForDown = new Vector3(
 				0f,
-				(float)System.Math.Pow((double)(-2f * _gravityForDown.y * Common.initialHeightForJumpDown), 0.5),
+				(float)System.Math.Pow(-2f * _gravityForDown.y * Common.initialHeightForJumpDown, 0.5),
 				0f
 			);
 
@@ -1611,7 +1611,7 @@ namespace logic
 			if (lane.getDatum(unitPos) == (int)LaneType.empty) return;
 
 			float posY = lane.Transform.position.y;
-			float posX = (float)unitPos * Common.laneUnitWidth + ((float)0.5 * Common.laneUnitWidth);
+			float posX = (float)unitPos * Common.laneUnitWidth + (0.5f * Common.laneUnitWidth);
 			var mark = _platform.EffectManager.addEffect(
 				"JumpMarkEffect",
 				new Vector2(posX, posY)
@@ -1743,7 +1743,7 @@ namespace logic
 		) {
 		}
 
-		protected virtual void recordAct(ActState act, int param, Vector3 _velocity) {
+		protected virtual void recordAct(ActState act, int param, Vector3 velocity) {
 		}
 
 		protected virtual void recordEffect(string name, Vector3 diff, float lifetime, bool follow) {

@@ -47,8 +47,8 @@ namespace logic {
             {
                 b.overSeq = _stage.CurrentState.Sequence + (uint)(secDuration / Common.fixedDeltaTime);
                 b.overAlertOn = false;
-                float secD = System.Math.Max(secDuration - 3f, 0f);
-                b.overAlertSeq = _stage.CurrentState.Sequence + (uint)(secD / Common.fixedDeltaTime);
+                float secUntilAlert = System.Math.Max(secDuration - 3f, 0f);
+                b.overAlertSeq = _stage.CurrentState.Sequence + (uint)(secUntilAlert / Common.fixedDeltaTime);
             }
             else
             {

@@ -134,10 +134,8 @@ public class BoxMonster : FallingDownMonster {
 		checkLane();
 		
 		float posX, posY;
-		phys.Transform tr = Transform;
-		posX = tr.position.x;
-		tr = Transform;
-		posY = tr.position.y;
+		posX = Transform.position.x;
+		posY = Transform.position.y;
 		// The falling move changes posY only through the ref. setPosY is applied only when it
 		// reports a change.
 		if(_fallingDownMove.update(seq, ref posY)) {
@@ -201,10 +199,9 @@ public class BoxMonster : FallingDownMonster {
 	protected override void justGotHit() {
 		base.justGotHit();
 		
-		phys.Transform tr = Transform;
 		// The knock-back starts at the current x. The current walking speed _velocity.x is passed
 		// as the last argument.
-		_pushAwayMove.act(_platform.CurrentState.Sequence, tr.position.x, _pushAwayTimeSec, _pushAwayUnitLength, _velocity.x);
+		_pushAwayMove.act(_platform.CurrentState.Sequence, Transform.position.x, _pushAwayTimeSec, _pushAwayUnitLength, _velocity.x);
 
 		// A waiting box goes to waiting_pushaway, so that run returns it to wait afterwards
 		// instead of setting it running.
@@ -217,10 +214,9 @@ public class BoxMonster : FallingDownMonster {
 
     //---------------------------------------------------------------------------------------------------
 	protected override void deadAfterGotHit() {
-		phys.Transform tr = Transform;
 		// The killing knock-back uses the pushDie length and time, and passes 0 instead of the
 		// current speed.
-		_pushAwayMove.act(_platform.CurrentState.Sequence, tr.position.x, _pushDieTimeSec, _pushDieUnitLength, 0);
+		_pushAwayMove.act(_platform.CurrentState.Sequence, Transform.position.x, _pushDieTimeSec, _pushDieUnitLength, 0);
 		showDeadEffect();
 
 		// A box hit while waiting still goes through waiting_pushaway, so the listener keeps
@@ -545,12 +541,9 @@ public class BoxMonster : FallingDownMonster {
             if (_isNeededToRunAway && !IsFallingDown && CurrentLane == hero.CurrentLane && !hero.isDead()
 			&& CurrentUnitPos == hero.CurrentUnitPos + _runAwayInvokeDistanceUnitLength) {
 
-                phys.Transform tr = Transform;
-                float xPos = tr.position.x;
-                tr = hero.Transform;
                 // Fleeing also requires the box to be to the right of the hero in world x, not
                 // only ahead in units.
-                if (xPos > tr.position.x) {
+                if (Transform.position.x > hero.Transform.position.x) {
                     changeState(State.runaway);
                 }
             }

@@ -79,7 +79,7 @@ namespace logic {
 		// Truncates toward zero on the 1/discreteRatio grid, as isOnCurrentLane does.
 		static float discrete(float v) {
 			long disc = (long)(v * Common.discreteRatio);
-			return (float)disc / (float)Common.discreteRatio;
+			return (float)disc / Common.discreteRatio;
 		}
 	}
 }

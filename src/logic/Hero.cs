@@ -125,9 +125,9 @@ public class Hero : BaseHero
 	{
 		Stage.CurrentRecorder.addInputData(_seq, isJump, state, dir);
 	}
-	protected override void recordAct(BaseHero.ActState act, int param, Vector3 _velocity)
+	protected override void recordAct(BaseHero.ActState act, int param, Vector3 velocity)
 	{
-		Stage.CurrentRecorder.addActData(_seq, act, param, _velocity);
+		Stage.CurrentRecorder.addActData(_seq, act, param, velocity);
 	}
 	protected override void recordEffect(string name, Vector3 diff, float lifetime, bool follow)
 	{
