@@ -26,15 +26,15 @@ namespace logic
 		/// </summary>
 		private uint _spawnSeq = uint.MaxValue;
 		/// <summary>
-		/// Lane and x of the last tutorial help signpost; Floor.no together with a zero x means
+		/// Lane and x of the last tutorial help signpost; Floor.NOWHERE together with a zero x means
 		/// none was recorded, so moveToSpawnPos ignores them.
 		/// </summary>
-		private Floor _lastHelpSignpostLane = Floor.no;
+		private Floor _lastHelpSignpostLane = Floor.NOWHERE;
 		/// <summary>
 		/// Lane and x refreshed every frame by checkAct's fallback branch, then used by
 		/// moveToSpawnPos after death.
 		/// </summary>
-		private Floor _spawnLane = Floor.one;
+		private Floor _spawnLane = Floor.ONE;
 		private uint _runAfterSpawnSeq = uint.MaxValue;
 		private uint _invincibleOverSeq = uint.MaxValue;
 		private uint _deadAfterBurningSeq = uint.MaxValue;
@@ -983,7 +983,7 @@ namespace logic
 					else {
 						setPos(new Vector3(Common.heroInitialPosXForVillage, 0f, ZOrder.hero));
 						Village village = _platform as Village;
-						Floor floor = Floor.one; // this setting depends on village.background y position
+						Floor floor = Floor.ONE; // this setting depends on village.background y position
 						moveToLane(floor);
 						village.Camera.resetPosToTarget();
 					}
@@ -1177,7 +1177,7 @@ namespace logic
 		/// </summary>
 		private bool checkHeroFallDown(Floor floor) {
 			// when isInvincible, no fall
-			return checkFallDown(floor) && (floor != Floor.one || _heroState != HeroState.INVINCIBLE);
+			return checkFallDown(floor) && (floor != Floor.ONE || _heroState != HeroState.INVINCIBLE);
 		}
 
 		private void checkLane() {
@@ -1369,7 +1369,7 @@ namespace logic
 				// bottom
 				if (Transform.position.y - _radius <= Common.lanesInitialHeight) {
 					_velocity.y = Mathf.Max(_velocity.y, 0f);
-					moveToLane(Floor.one);
+					moveToLane(Floor.ONE);
 				}
 
 				// speed
@@ -1402,7 +1402,7 @@ namespace logic
 			}
 			else
 			{
-				if (_floor != Floor.one) {
+				if (_floor != Floor.ONE) {
 					if (_act == ActState.JUMP_DOWN ||
 						_act == ActState.JUMP_UP ||
 						_act == ActState.PUSHED_UP
@@ -1422,7 +1422,7 @@ namespace logic
 			float errThreshold = 1f / Common.discreteRatio + 0.1f / Common.discreteRatio;
 			// Lanes are scanned from the bottom. A lane lands the hero when its top lies between
 			// the previous and current y. A gap there stops the scan, so the hero keeps falling.
-			for (Floor floor = Floor.one; (int)floor <= _platform.LanesCount; floor++) {
+			for (Floor floor = Floor.ONE; (int)floor <= _platform.LanesCount; floor++) {
 				var lane = _platform.getLane(floor);
 				float height = lane.Transform.position.y + _radius;
 				if (prevThreshold + errThreshold > height && height > currentThreshold - errThreshold) {
@@ -1443,7 +1443,7 @@ namespace logic
 				}
 
 				// dead
-				if (floor == Floor.one && height > prevThreshold) {
+				if (floor == Floor.ONE && height > prevThreshold) {
 					act(ActState.DEAD);
 				}
 			}
@@ -1518,7 +1518,7 @@ namespace logic
 					float height = lane.Transform.position.y + _radius;
 					float posY = Transform.position.y;
 
-					if (posY < height && CurrentLane > Floor.one) {
+					if (posY < height && CurrentLane > Floor.ONE) {
 						_floor = (Floor)(CurrentLane - 1);
 					}
 					else if (posY > height + Common.lanesYDistanceForVillage) {

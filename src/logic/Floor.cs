@@ -3,7 +3,7 @@ using UnityEngine;
 namespace logic {
     public struct Floor {
 		public const int NOWHERE = 0;
-		public const int NONE = 0, no = 0, ONE = 1, one = 1, F1 = 1, FloorN1 = 1, LANE_1 = 1;
+		public const int ONE = 1;
 		
 	    int floor;
 	    // 배열 인덱스로 치면 0~4 = 1~5층

@@ -91,7 +91,7 @@ namespace logic
             //차선 생성
             _lanesCount = lanesCount;
             _lanes = new List<Lane>(lanesCount + 1);
-            _lanes.Insert(Floor.NONE, null);
+            _lanes.Insert(Floor.NOWHERE, null);
             for (Floor floor = Floor.ONE; (int)floor < lanesCount + 1; ++floor)
             {
                 _lanes.Insert((int)floor, new Lane(Common.lanesInitialHeight, lanesInterval, floor));
@@ -101,7 +101,7 @@ namespace logic
             //벽 생성
             _wallsCount = wallsCount;
             _walls = new List<Wall>(wallsCount + 1);
-            _walls.Insert(Floor.NONE, null);
+            _walls.Insert(Floor.NOWHERE, null);
             for (Floor floor = Floor.ONE; (int)floor < wallsCount + 1; ++floor)
             {
                 _walls.Insert((int)floor, new Wall(_random, Common.wallsInitialHeight, lanesInterval, floor));

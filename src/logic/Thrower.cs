@@ -70,7 +70,7 @@ namespace logic
             if (seq == _startedSeq + collideSeq)
             {
                 UnitPos throwingUnitPos = (UnitPos)Math.Floor(_currentPos.x / Common.worldUnitWidth);
-                for (Floor f = Floor.FloorN1; (int)f < Common.lanesCount + 2; f++)
+                for (Floor f = Floor.ONE; (int)f < Common.lanesCount + 2; f++)
                 {
                     Wall wall = _platform.getWall(f);
                     float ground = wall.Transform.position.y;

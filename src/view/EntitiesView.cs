@@ -87,19 +87,19 @@ namespace view
                 switch (type) {
                     case EntityManager.kindItem: {
                         foreach (string name in objectNames) {
-                            _preloadedBodyList.Add(Item.Create(_platform, 0, Floor.F1, 0, name));
+                            _preloadedBodyList.Add(Item.Create(_platform, 0, Floor.ONE, 0, name));
                         }
                         break;
                     }
                     case EntityManager.kindMonster: {
                         foreach (string name in objectNames) {
-                            _preloadedBodyList.Add(Monster.Create(_platform, 0, Floor.F1, name));
+                            _preloadedBodyList.Add(Monster.Create(_platform, 0, Floor.ONE, name));
                         }
                         break;
                     }
                     case EntityManager.kindObstacle: {
                         foreach (string name in objectNames) {
-                            _preloadedBodyList.Add(Obstacle.Create(_platform, 0, Floor.F1, name));
+                            _preloadedBodyList.Add(Obstacle.Create(_platform, 0, Floor.ONE, name));
                         }
                         break;
                     }

@@ -39,7 +39,7 @@ namespace Game.Tests
         [Fact]
         public void LaneTypesHolesAntiholesAndEndsFollowTheOrderOfTheLevelData()
         {
-            var lane = NewLane(Floor.one, 14);
+            var lane = NewLane(Floor.ONE, 14);
             // a second module from 4: jumper at its 2, plain after, none (empty) from its 6
             ModuleConfig.LanePosType Row(uint pos, int type) => new ModuleConfig.LanePosType { pos = pos, laneTypes = new[] { 0, type } };
             lane.setupLaneTypes(4, 10, new[] { Row(0, 1), Row(2, 2), Row(3, 1), Row(6, 0) });
@@ -59,8 +59,8 @@ namespace Game.Tests
         public void WallTypesComeFromTheLanesAboveAndBesideAndRandomHolesKeepAWallBetween()
         {
             var random = new System.Random(1);
-            Lane l1 = NewLane(Floor.one, 8, 6, 2), l2 = NewLane(2, 8, 2, 3);   // unit 5 keeps its cell
-            Wall w1 = new Wall(random, 1f, 2f, Floor.one), w2 = new Wall(random, 1f, 2f, 2), w3 = new Wall(random, 1f, 2f, 3);
+            Lane l1 = NewLane(Floor.ONE, 8, 6, 2), l2 = NewLane(2, 8, 2, 3);   // unit 5 keeps its cell
+            Wall w1 = new Wall(random, 1f, 2f, Floor.ONE), w2 = new Wall(random, 1f, 2f, 2), w3 = new Wall(random, 1f, 2f, 3);
             // LevelSerializer's order: from the top lane down, each wall also stands under the one above; the topper copies.
             w2.makeWallFromLane(l2);
             w1.makeWallFromLane(l1);
@@ -74,8 +74,8 @@ namespace Game.Tests
             Assert.Equal("29,0,23,31", Types(w2));
             Assert.Equal("13,0,7,15", Types(w3));
 
-            var w = new Wall(random, 1f, 2f, Floor.one);
-            w.makeWallFromLane(NewLane(Floor.one, 16));
+            var w = new Wall(random, 1f, 2f, Floor.ONE);
+            w.makeWallFromLane(NewLane(Floor.ONE, 16));
             w.addRandomHoles(4, 12, 1f, 2, 2);
             w.decideTypes(null, null);
             Assert.Equal("15,13,0,0,5,0,0,7", Types(w));
@@ -175,11 +175,11 @@ namespace Game.Tests
             Assert.Equal(y, probe.Transform.position.y);
 
             // a hole at units 10-12 (x 8.0 to 10.4): falling needs both sides a quarter unit in
-            var lane = stage.getLane(Floor.one);
+            var lane = stage.getLane(Floor.ONE);
             lane.clearHoles(30);
             lane.addHoles(new Hole { pos = 10, length = 3 }, 0, 30);
             lane.arrangeData(1);
-            bool FallsAt(float px) { probe.setPosX(px); return probe.checkFallDown(Floor.one); }
+            bool FallsAt(float px) { probe.setPosX(px); return probe.checkFallDown(Floor.ONE); }
             Assert.Equal((false, true, true, false), (FallsAt(8.1f), FallsAt(8.25f), FallsAt(10.15f), FallsAt(10.3f)));
         }
 

@@ -172,13 +172,13 @@ namespace logic.level {
             for (int i = 0; i < _modules.Count; i++) {
                 stageLength += _modules[i].config.length;
             }
-            for (var lane = Floor.LANE_1; lane <= stage.LanesCount; lane++) {
+            for (var lane = Floor.ONE; lane <= stage.LanesCount; lane++) {
                 var l = stage.getLane(lane);
                 l.clearHoles(stageLength);
             }
             var moduleBegin = (uint_pos)0;
             for (var i = 0; i < _modules.Count; i++) {
-                for (var lane = Floor.LANE_1; lane <= stage.LanesCount; lane++) {
+                for (var lane = Floor.ONE; lane <= stage.LanesCount; lane++) {
                     var l = stage.getLane(lane);
                     l.setupLaneTypes(moduleBegin, _modules[i].config.length, _modules[i].config.lanePosTypes);
                 }
@@ -218,23 +218,23 @@ namespace logic.level {
                         var pos = p + moduleBegin;
                         if (pos >= moduleEnd) continue;
                         foreach (var hole in elements.holes) {
-                            if (hole.lane < Floor.LANE_1 || hole.lane > stage.LanesCount) continue;
+                            if (hole.lane < Floor.ONE || hole.lane > stage.LanesCount) continue;
                             stage.getLane((Floor)hole.lane).addHoles(hole, pos, moduleEnd);
                         }
                         foreach (var obstacle in elements.obstacles) {
-                            if (obstacle.lane < Floor.LANE_1 || obstacle.lane > stage.LanesCount) continue;
+                            if (obstacle.lane < Floor.ONE || obstacle.lane > stage.LanesCount) continue;
                             stage.EntityManager.add(obstacle, pos, moduleEnd);
                         }
                         foreach (var item in elements.items) {
-                            if (item.lane < Floor.LANE_1 || item.lane > stage.LanesCount) continue;
+                            if (item.lane < Floor.ONE || item.lane > stage.LanesCount) continue;
                             stage.EntityManager.add(item, pos, moduleEnd);
                         }
                         foreach (var monster in elements.monsters) {
-                            if (monster.lane < Floor.LANE_1 || monster.lane > stage.LanesCount) continue;
+                            if (monster.lane < Floor.ONE || monster.lane > stage.LanesCount) continue;
                             stage.EntityManager.add(monster, pos, moduleEnd);
                         }
                         foreach (var equipment in elements.equipments) {
-                            if (equipment.lane < Floor.LANE_1 || equipment.lane > stage.LanesCount) continue;
+                            if (equipment.lane < Floor.ONE || equipment.lane > stage.LanesCount) continue;
                             stage.EntityManager.add(equipment, pos, moduleEnd);
                         }
                     }
@@ -243,13 +243,13 @@ namespace logic.level {
             }
             
             var viewLength = (uint_pos)1;
-            for (var lane = Floor.LANE_1; lane <= stage.LanesCount; lane++) {
+            for (var lane = Floor.ONE; lane <= stage.LanesCount; lane++) {
                 var l = stage.getLane(lane);
                 l.arrangeData(viewLength);
             }
 
             Wall wall;
-            for (var floor = (Floor)(stage.WallsCount - 1); floor >= Floor.LANE_1; floor--) {
+            for (var floor = (Floor)(stage.WallsCount - 1); floor >= Floor.ONE; floor--) {
                 wall = stage.getWall(floor);
                 wall.makeWallFromLane(stage.getLane(floor));
                 if (floor < (Floor)(stage.WallsCount - 1)) {
@@ -260,9 +260,9 @@ namespace logic.level {
 
             moduleBegin = (uint_pos)0;
             for (var i = 0; i < _modules.Count; i++) {
-                for (var floor = (Floor)(stage.WallsCount - 1); floor >= Floor.LANE_1; floor--) {
+                for (var floor = (Floor)(stage.WallsCount - 1); floor >= Floor.ONE; floor--) {
                     wall = stage.getWall(floor);
-                    if (floor != Floor.LANE_1) {
+                    if (floor != Floor.ONE) {
                         wall.addRandomHoles(moduleBegin, _modules[i].config.length, _level.config.wallSetting.holeFrequency, _level.config.wallSetting.holeSizeMin, _level.config.wallSetting.holeSizeMax);
                     }
                 }
@@ -272,10 +272,10 @@ namespace logic.level {
             wall = stage.getWall((Floor)stage.WallsCount);
             wall.makeWallTopper(stage.getWall((Floor)(stage.WallsCount - 1)));
 
-            for (var floor = (Floor)stage.WallsCount; floor >= Floor.LANE_1; floor--) {
+            for (var floor = (Floor)stage.WallsCount; floor >= Floor.ONE; floor--) {
                 wall = stage.getWall(floor);
                 var nextWall = (floor == (Floor)stage.WallsCount) ? null : stage.getWall(floor + 1);
-                var prevWall = (floor == Floor.LANE_1) ? null : stage.getWall(floor - 1);
+                var prevWall = (floor == Floor.ONE) ? null : stage.getWall(floor - 1);
                 wall.decideTypes(nextWall, prevWall);
             }
 
@@ -730,7 +730,7 @@ namespace logic.level {
             var colors = tex.GetPixels32();
             UnityEngine.Resources.UnloadAsset(tex);
             int xMax = (int)moduleConfig.length;
-            var lane = Floor.LANE_1;
+            var lane = Floor.ONE;
             for (int y = 1; y < 16; y += 3) {   // 3-floor-height
                 var beginX = 0;
                 var isHere = false;
@@ -758,7 +758,7 @@ namespace logic.level {
 
             resetLane(moduleConfig);
             for (int x = 0; x < xMax; x++) {
-                lane = Floor.LANE_1;
+                lane = Floor.ONE;
                 for (int y = 1; y < 16; y += 3) {   // 3-floor-height
                     for (int height = 0; height < 3; height++) {
                         readElementsToListFromColors(Helper.Color32ToUInt(colors[(y + height) * xMax + x]), lane, height, (uint_pos)x, elementColors, levelConfig, moduleConfig, elements);
