@@ -322,10 +322,9 @@ namespace view
         }
 
         void setupGPGS() {
-            bool loginStatus = true;
             bool enabled = PlatformManager.isAuthenticated();
             if ( GPGLoginBtn != null ) GPGLoginBtn.SetActive( ! enabled );
-            if ( AchievementBtn != null ) AchievementBtn.SetActive( enabled == loginStatus );
+            if ( AchievementBtn != null ) AchievementBtn.SetActive( enabled );
 
             if ( ! enabled ) return;
 
