@@ -14,7 +14,7 @@ public class EntityManager {
 	public const int	kindObstacle		   = 2;
 	public const int	kindItem			   = 3;
 	public const int	kindMonster			   = 4;
-	public const int	kindEquipment		   = 5;
+	const int	kindEquipment		   = 5;
 
 	class Placed {
 		public int		kind;
